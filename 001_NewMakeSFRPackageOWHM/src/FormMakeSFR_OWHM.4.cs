@@ -770,6 +770,14 @@ namespace NewMakeSFRPackage_OWHM
             _diversion.DiversionIPRIORField = comboBoxDiversionIPRIORField.Text;
         }
 
+        private void buttonClearPSDiversionInfo_Click(object sender, EventArgs e)
+        {
+            textBoxPSDivLUFileName.Text = "";
+            textBoxPSDivTableFileName.Text = "";
+
+            _psDiversion = null;
+        }
+
         private void buttonGetPSDivLUFileName_Click(object sender, EventArgs e)
         {
             openFileDialog1.Filter = "CSV files (*.csv)|*.csv|Text files (*.txt)|*.txt|All files(*.*)|*.*";

@@ -623,10 +623,10 @@ namespace NewMakeSFRPackage_OWHM
                 switch (c.Name)
                 {
                     case "comboBoxLakeFromField":
-                        _lakeInfo.FromField = comboBoxLakeFromField.Text;
+                        _lakeInfo.OutflowField = comboBoxLakeFromField.Text;
                         break;
                     case "comboBoxLakeToField":
-                        _lakeInfo.ToField = comboBoxLakeToField.Text;
+                        _lakeInfo.InflowField = comboBoxLakeToField.Text;
                         break;
                     default:
                         break;
@@ -636,7 +636,7 @@ namespace NewMakeSFRPackage_OWHM
         }
 
         /// <summary>
-        /// An empty box keeps the earlier BufferSize, and _streamInfo must already exist.
+        /// An empty box keeps the earlier StreamTolerance, and _streamInfo must already exist.
         /// </summary>
         private void validatingStreamTol(object sender, CancelEventArgs e)
         {
@@ -645,7 +645,7 @@ namespace NewMakeSFRPackage_OWHM
                 // double.Parse reads the text with the current culture's decimal separator. It
                 // throws FormatException for text that is not a number, and nothing in this
                 // handler catches it.
-                _streamInfo.BufferSize = double.Parse(textBoxStreamTol.Text);
+                _streamInfo.StreamTolerance = double.Parse(textBoxStreamTol.Text);
             }
         }
         #endregion

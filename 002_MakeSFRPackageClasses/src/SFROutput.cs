@@ -12,7 +12,7 @@ namespace MakeSFRPackageClasses
     /// table. It also writes an optional point-source diversion table and a semi-routed delivery
     /// table.
     /// </summary>
-    public class SFROutput
+    public partial class SFROutput
     {
         #region private variables
         private readonly DiversionInformation _diversionInfo;
@@ -167,13 +167,6 @@ namespace MakeSFRPackageClasses
                 wr.Flush();
                 wr.Close();
             }
-        }
-
-        public void MakeUZSFRFile(int numOfStresses, string CONSTValue, string DLEAKValue, string ISTCB1Value,
-            string ISTCB2Value, bool AddDocumentation, string OutputFileName, string ISFROPT,
-            string NSTRAIL, string ISUZN, string NSFRESETS, string minLen)
-        {
-            throw new Exception("MakeUZSFRFile not supported in SFROutput.cs");
         }
 
         /// <summary>

@@ -4,7 +4,6 @@ using System.Linq;
 using ESRI.ArcGIS.Geodatabase;
 using ESRI.ArcGIS.Geometry;
 using System.IO;
-using MakeSFRPackage;
 using ESRI.ArcGIS.esriSystem;
 
 
@@ -534,6 +533,14 @@ namespace MakeSFRPackageClasses
                         sortOrder++;
                 }
             }
+        }
+
+        /// <summary>
+        /// The unit number stored for this diversion ID's tab file.
+        /// </summary>
+        public string GetDUnit(string DiversionID)
+        {
+            return _DiversionTableUnits[DiversionID];
         }
 
         /// <summary>

@@ -318,6 +318,14 @@ namespace MakeSFRPackageClasses
             }
         }
         /// <summary>
+        /// The unit number stored for this inflow ID's tab file.
+        /// </summary>
+        public string GetIUnit(string inflowID)
+        {
+            return _InflowTableUnits[inflowID];
+        }
+
+        /// <summary>
         /// Produces "SEGNUM, NUMVAL, IUNIT", for example "3, 12, 51". If inflowID has no unit
         /// number in the map, the dictionary lookup throws KeyNotFoundException.
         /// </summary>
