@@ -208,9 +208,8 @@ namespace MakeSFRPackageClasses
 
                         //get distance along the stream for the middle of the cell piece
                         IPoint p1 = new PointClass();
-                        // The ratio of 50 with asRatio set to true takes the point halfway along
-                        // this piece.
-                        intersectGeom.QueryPoint(esriSegmentExtension.esriNoExtension, 50, true, p1);
+                        // With asRatio set to true, 0.5 takes the point halfway along this piece.
+                        intersectGeom.QueryPoint(esriSegmentExtension.esriNoExtension, 0.5, true, p1);
                         int streamID = (int)intersectFeature.get_Value(dicInputFieldIndex["streamID"]);
                         (streamFeatureClass.GetFeature(streamID).ShapeCopy as IPolyline).QueryPointAndDistance(esriSegmentExtension.esriNoExtension, p1, false, cPoint, ref distancep, ref distance, ref right);
                         if (!allCells.ContainsKey(streamID))
