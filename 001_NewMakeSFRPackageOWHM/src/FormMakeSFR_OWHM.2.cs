@@ -260,7 +260,7 @@ namespace NewMakeSFRPackage_OWHM
             if (!checkSFR)
             {
                 // check to see if the shapefile already exists
-                if (File.Exists(textBoxGriddedStreamName.Text) || File.Exists(Path.GetFileNameWithoutExtension(textBoxGriddedStreamName.Text) + "_LUT.dbf"))
+                if (File.Exists(textBoxGriddedStreamName.Text) || File.Exists(Path.Combine(Path.GetDirectoryName(textBoxGriddedStreamName.Text), Path.GetFileNameWithoutExtension(textBoxGriddedStreamName.Text) + "_LUT.dbf")))
                     // update May 4, added "_LUT.dbf" because shapefile could be deleted but the dbf file could still be there
                 {
                     MessageBox.Show("Output file already exists.  Please delete the shapefile and the dbf table and try again.", Resources.ErrorHeaderString, MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -299,7 +299,7 @@ namespace NewMakeSFRPackage_OWHM
                 else
                 {
                     MessageBox.Show("Please enter a valid number for the Diversion tolerance value", Resources.ErrorHeaderString, MessageBoxButtons.OK, MessageBoxIcon.Error);
-                    tabControl1.SelectedTab = tabPageInFlow;
+                    tabControl1.SelectedTab = tabPageDiversion;
                     return false;
                 }
             }
@@ -329,7 +329,7 @@ namespace NewMakeSFRPackage_OWHM
                 return false;
             }
 
-            if (!_streamInfo.hasRequiredFields())
+            if (_streamInfo == null || !_streamInfo.hasRequiredFields())
             {
                 MessageBox.Show("Please enter required stream information", Resources.ErrorHeaderString, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 tabControl1.SelectedTab = tabPageStreamInfo;
@@ -377,7 +377,7 @@ namespace NewMakeSFRPackage_OWHM
                 if (!_diversion.hasRequiredFields())
                 {
                     MessageBox.Show("Please enter required diversion information", Resources.ErrorHeaderString, MessageBoxButtons.OK, MessageBoxIcon.Error);
-                    tabControl1.SelectedTab = tabPageInFlow;
+                    tabControl1.SelectedTab = tabPageDiversion;
                     return false;
                 }
             }

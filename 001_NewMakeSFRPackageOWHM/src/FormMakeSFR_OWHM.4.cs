@@ -289,7 +289,7 @@ namespace NewMakeSFRPackage_OWHM
 
         /// <summary>
         /// Only leaf controls are cleared; a container is only walked for its children. Text boxes
-        /// are emptied, check boxes unchecked, and combo boxes lose their items.
+        /// and the options box are emptied, check boxes unchecked, and combo boxes lose their items.
         /// </summary>
         private void clearAll(Control parent)
         {
@@ -302,7 +302,7 @@ namespace NewMakeSFRPackage_OWHM
             }
             else
             {
-                if (parent is TextBox)
+                if (parent is TextBox || parent == textBoxOptions)
                 {
                     parent.Text = "";
                 }
@@ -535,7 +535,6 @@ namespace NewMakeSFRPackage_OWHM
         private void buttonClearRatingTableInfo_Click(object sender, EventArgs e)
         {
             textBoxRatingTableName.Text = "";
-            buttonGetRatingTable.Text = "";
             comboBoxRatingIDField.Items.Clear();
             comboBoxFlowField.Items.Clear();
             comboBoxDepthField.Items.Clear();

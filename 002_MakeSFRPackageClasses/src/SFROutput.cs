@@ -529,19 +529,8 @@ namespace MakeSFRPackageClasses
 
             // Data Set 1c
 
-            //determine number of reaches
-            var qf1 = new QueryFilterClass();
-            qf1.WhereClause = "StrLength > 1";
-
-            var nReaches = _griddedStreamFc.FeatureCount(qf1);
-
-            var qf2 = new QueryFilterClass();
-            qf2.WhereClause = "StrLength = 1";
-
-            // Unlike Part 1c, which uses "<> 1", lengths below 1 fall in neither count here.
-            var nNonReaches = _griddedStreamFc.FeatureCount(qf2) * 3;   // 1-meter lengths report as three reaches
-
-            nReaches += nNonReaches;
+            //determine number of reaches: makeUZStreamReach writes one line for each feature
+            var nReaches = _griddedStreamFc.FeatureCount(null);
 
             stringBuilder = nReaches + ", ";
 

@@ -291,6 +291,10 @@ namespace MakeSFRPackageClasses
         private string checkStreamInModel(double minLength)
         {
             string s = "";
+            if (_modelInfo == null || _streamInfo == null)
+            {
+                return s;
+            }
             IFeatureClass streamFc = _streamInfo.GetFeatureClass();
             IFeatureClass modelFC = _modelInfo.GetFeatureClass();
             IFeatureCursor cursor = streamFc.Search(null, false);
@@ -302,7 +306,7 @@ namespace MakeSFRPackageClasses
                 // A reach whose length equals minLength exactly is also flagged.
                 if (polyline.Length <= minLength)
                 {
-                    s += "Stream OID=" + streamFeature.OID + " has a length of " + polyline.Length + " which is less than the stream tolerance of " + _streamInfo.StreamTolerance + "\n";
+                    s += "Stream OID=" + streamFeature.OID + " has a length of " + polyline.Length + " which is less than the minimum length of " + minLength + "\n";
                 }
                 IPoint fromPoint = polyline.FromPoint;
                 // The stored point is a clone, so the list holds geometry that does not share the

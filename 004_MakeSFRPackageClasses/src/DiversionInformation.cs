@@ -82,6 +82,7 @@ namespace MakeSFRPackageClasses
                 if (File.Exists(value))
                 {
                     _DiversionTableName = value;
+                    _DiversionTable = null;
                 }
             }
         }
@@ -570,6 +571,10 @@ namespace MakeSFRPackageClasses
         /// </summary>
         public int NumOfSPData()
         {
+            if (_DiversionTable == null)
+            {
+                GetTable();
+            }
             return _DiversionTable.GetRowCount();
         }
 

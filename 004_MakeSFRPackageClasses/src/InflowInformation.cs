@@ -137,6 +137,7 @@ namespace MakeSFRPackageClasses
                 if (File.Exists(value))
                 {
                     _InflowTableName = value;
+                    _InflowTable = null;
                 }
             }
         }
@@ -351,6 +352,10 @@ namespace MakeSFRPackageClasses
             double dVal = 0.0;
             if (!_InflowUseTab)
             {
+                if (_InflowTable == null)
+                {
+                    GetTable();
+                }
                 // The value is the sum of the listed columns. A blank name, a missing column or an
                 // unparseable cell each add 0, so "A,B" with 2.5 and an empty cell gives 2.5.
                 if (inflowID.Contains(","))
@@ -600,6 +605,10 @@ namespace MakeSFRPackageClasses
         /// </summary>
         public int NumOfSPData()
         {
+            if (_InflowTable == null)
+            {
+                GetTable();
+            }
            return  _InflowTable.GetRowCount();
         }
     }

@@ -144,7 +144,7 @@ namespace MakeSFRPackageClasses
 
         private void GetTable()
         {
-            if (TableFileName == "")
+            if (string.IsNullOrEmpty(TableFileName))
             {
                 _psTable = null;
                 return;
