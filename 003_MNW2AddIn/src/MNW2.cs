@@ -86,7 +86,8 @@ namespace MNW2AddIn
 
                 sw.Close();
 
-                if (_well._errorStringings != null || !string.IsNullOrEmpty(_pumpage.errorString))
+                noErrors = _well._errorStringings == null && string.IsNullOrEmpty(_pumpage.errorString);
+                if (!noErrors)
                 {
                     // For out\run.mnw2 the report is out\run_ERRORS.txt.
                     string errOutFile = Path.Combine(Path.GetDirectoryName(outFileName), Path.GetFileNameWithoutExtension(outFileName) + "_ERRORS.txt");

@@ -58,7 +58,8 @@ namespace MNW2AddIn
             }
             // The cursor is a COM object, so it is released here rather than left to garbage
             // collection.
-            Marshal.ReleaseComObject(cur);
+            if (Marshal.IsComObject(cur))
+                Marshal.ReleaseComObject(cur);
         }
 
         public int PerfCount

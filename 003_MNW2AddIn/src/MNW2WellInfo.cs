@@ -73,8 +73,10 @@ namespace MNW2AddIn
                 ESRI.ArcGIS.DataManagementTools.Delete del = new ESRI.ArcGIS.DataManagementTools.Delete();
                 del.in_data = _tmpShp;
                 _gp.Execute(del, null);
-                Marshal.ReleaseComObject(_gp);
-                Marshal.ReleaseComObject(_wellFC);
+                if (Marshal.IsComObject(_gp))
+                    Marshal.ReleaseComObject(_gp);
+                if (Marshal.IsComObject(_wellFC))
+                    Marshal.ReleaseComObject(_wellFC);
             }
         }
 
@@ -145,7 +147,8 @@ namespace MNW2AddIn
                         _badSites.Add(constInfo._errorStringing);
                 }
             }
-            Marshal.ReleaseComObject(cur);
+            if (Marshal.IsComObject(cur))
+                Marshal.ReleaseComObject(cur);
         }
 
         /// <summary>

@@ -133,7 +133,8 @@ namespace MNW2AddIn
                         }
                         // Frees the cursor's COM reference now instead of waiting for
                         // finalization.
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(gwFluxCursor);
+                        if (System.Runtime.InteropServices.Marshal.IsComObject(gwFluxCursor))
+                            System.Runtime.InteropServices.Marshal.ReleaseComObject(gwFluxCursor);
                         this._makeNegative = makeNegative;
                         this._addDocumentation = addDocumentation;
                     }
@@ -227,7 +228,8 @@ namespace MNW2AddIn
                             _pumpValsDict.Add(wellID, pumpVals);
                             gwFluxFeature = gwFluxCursor.NextRow();
                         }
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(gwFluxCursor);
+                        if (System.Runtime.InteropServices.Marshal.IsComObject(gwFluxCursor))
+                            System.Runtime.InteropServices.Marshal.ReleaseComObject(gwFluxCursor);
                     }
                     this._makeNegative = makeNegative;
                     this._addDocumentation = addDocumentation;
@@ -255,6 +257,36 @@ namespace MNW2AddIn
             get
             {
                 return _maxSPNum;
+            }
+        }
+
+        /// <summary>
+        /// Builds each period's part 3 and 4a text for the given sites, in their order. A site is
+        /// listed in a period only when its value there differs from the no-data value.
+        /// </summary>
+        public void updatePumpageValues(List<string> sites)
+        {
+            _pumpageVals = new string[Math.Max(_maxSPNum, 0) + 1];
+            for (int sp = 1; sp <= _maxSPNum; sp++)
+            {
+                int itmp = 0;
+                string lines = "";
+                foreach (string id in sites ?? new List<string>())
+                {
+                    double[] vals = GetPumpage(id);
+                    if (vals.Length <= sp || vals[sp] == _nodataVal)
+                        continue;
+                    double q = _makeNegative ? -Math.Abs(vals[sp]) : vals[sp];
+                    string line = string.Format("{0} {1}", id.Replace(' ', '_'), q);
+                    if (_addDocumentation)
+                        line = string.Format("{0,-60} {1}", line, " **(Part 4a) WELLID Qdes");
+                    lines += line + "\n";
+                    itmp++;
+                }
+                string txt = itmp.ToString();
+                if (_addDocumentation)
+                    txt = string.Format("{0,-60} {1}", txt, " **(Part 3) ITMP");
+                _pumpageVals[sp] = txt + "\n" + lines;
             }
         }
 

@@ -1,4 +1,4 @@
-// Stand-in for ArcObjects: the add-in framework, application and ArcMap document types the MNW2 add-in uses.
+// Stand-in for ArcObjects: the add-in framework, application and map document types the MNW2 add-in uses.
 namespace ESRI.ArcGIS.Desktop.AddIns
 {
     [System.AttributeUsage(System.AttributeTargets.Class)]
