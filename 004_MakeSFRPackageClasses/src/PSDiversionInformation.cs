@@ -156,7 +156,7 @@ namespace MakeSFRPackageClasses
         }
 
         /// <summary>
-        /// Returns 0 for a blank ID, for an ID that is not a column of the table, or for a value
+        /// Returns 0 with no table, for a blank ID, for an ID that is not a column of the table, or for a value
         /// that does not parse as a double. sp is passed to GetRowValue to pick the row.
         /// </summary>
         public double GetPSDiversionValue(int sp, string diversionID)
@@ -168,7 +168,7 @@ namespace MakeSFRPackageClasses
                 GetTable();
             }
 
-            if (!string.IsNullOrEmpty(diversionID.Trim()))
+            if (_psTable != null && !string.IsNullOrEmpty(diversionID.Trim()))
             {
                 if (!_psTable.FieldExists(diversionID) ||
                     !double.TryParse(_psTable.GetRowValue(sp, diversionID), out returnValue))

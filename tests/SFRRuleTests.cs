@@ -1,0 +1,143 @@
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+using static Tests.SFRJobTests;
+using static Tests.TestData;
+
+namespace Tests
+{
+    /// <summary>The input checks, table and settings rules and error paths the SFR jobs rest on.</summary>
+    public class SFRRuleTests
+    {
+        [Theory]
+        [InlineData("none", "Please enter required stream information", "tabPageStreamInfo")]
+        [InlineData("stream", "Please enter required stream information", "tabPageStreamInfo")]
+        [InlineData("sp", "Please enter the number of stress periods", null)]
+        [InlineData("minlen", "Please enter the minimum stream length in a cell", null)]
+        [InlineData("lut", "Output file already exists.  Please delete the shapefile and the dbf table and try again.", null)]
+        [InlineData("override", "Not all stream required override fields supplied.", null)]
+        [InlineData("divtol", "Please enter a valid number for the Diversion tolerance value", "tabPageDiversion")]
+        [InlineData("divfields", "Please enter required diversion information", "tabPageDiversion")]
+        [InlineData("table", "Not enough inflow data in the inflow table.", null)]
+        [InlineData("const", "Please enter CONST value", null)]
+        [InlineData("sref", "Not all the spacial references are the same.\nMake sure spacial references are defined and are the same for all shapefiles.", null)]
+        public void InputChecksShowTheirMessageAndStop(string fault, string message, string tab)
+        {
+            string dir = Out(), g = Path.Combine(dir, "g.shp");
+            using (var s = fault == "none" ? new Sfr() : Sfr.Std(g, rating: false, ps: false))
+            {
+                switch (fault)
+                {
+                    case "none": s.Set("textBoxNumberOfSP", "2").Set("textBoxMinimumLength", "1").Click("buttonGetGriddedStreamName", g); break;
+                    case "stream": s.Click("buttonGetStreamName", P("streams.shp")); break;
+                    case "sp": s.Set("textBoxNumberOfSP", ""); break;
+                    case "minlen": s.Set("textBoxMinimumLength", ""); break;
+                    case "lut": File.WriteAllText(Path.Combine(dir, "g_LUT.dbf"), ""); break;
+                    case "override": s.Set("checkBoxOverrideNetwork", "1").Set("comboBoxNetStIseg", "ISEG"); break;
+                    case "divtol": s.Set("textBoxDiversionTolerance", "x"); break;
+                    case "divfields": s.Click("buttonGetDiversionShapefile", P("div.shp")); break;
+                    case "table": s.Set("textBoxNumberOfSP", "3"); break;
+                    case "const": s.Set("textBoxCONST", "").Click("buttonGetOutSFRFileName", Path.Combine(dir, "m.sfr")); break;
+                    case "sref":
+                        s.Click("buttonGetDiversionShapefile", P("divprj.shp"));
+                        s.Set("comboBoxDiversionIDField", "DIVID").Set("comboBoxDiversionFarmIDField", "FARM");
+                        break;
+                }
+                Assert.Equal(new[] { message }, s.Click(fault == "const" ? "buttonMakeSFR" : "buttonGridStream"));
+                if (tab != null)
+                    Assert.Equal(tab, s.C<TabControl>("tabControl1").SelectedTab.Name);
+            }
+            Assert.DoesNotContain(Directory.GetFiles(dir), n => !n.EndsWith("g_LUT.dbf"));
+        }
+
+        [Fact]
+        public void TablesFollowTheNameChosenAndAreReadWhenNeeded()
+        {
+            string dir = Out();
+            using (var s = Sfr.Std(Gridded.Value.Shp, ps: false))
+            {
+                // Shapefiles picked again keep only the tables' names: the tables are read when checked and written.
+                s.Click("buttonGetInflowShapefile", P("inflow.shp"));
+                s.Set("comboBoxInFlowIDField", "INID").Click("buttonGetDiversionShapefile", P("div.shp"));
+                s.Set("comboBoxDiversionIDField", "DIVID").Set("comboBoxDiversionFarmIDField", "FARM").Set("comboBoxDiversionIPRIORField", "IPRIOR");
+                string[] f = MakeSfr(s, Path.Combine(dir, "a.sfr"), Path.Combine(dir, "srd.txt"));
+                Assert.Contains("1 4 2 0 3 10.5 0.1 0.2 0.3", f);
+                Assert.Contains("3 0 2 1 -1 5 0 0 0", f);
+                // Tables picked again replace the first ones, in the field lists and in the flows.
+                s.Click("buttonGetInflowTable", P("inflow2.csv"));
+                s.Click("buttonGetDiversionTable", P("divs2.dbf"));
+                foreach (string c in new[] { "comboBoxInflowTabTimeField", "comboBoxDivTabTimeField" })
+                {
+                    Assert.Contains("DAY", Items(s, c));
+                    Assert.DoesNotContain("TIME", Items(s, c));
+                }
+                f = MakeSfr(s, Path.Combine(dir, "b.sfr"), Path.Combine(dir, "srd.txt"));
+                Assert.Contains("1 4 2 0 3 7 0.1 0.2 0.3", f);
+                Assert.Contains("3 0 2 1 -1 4 0 0 0", f);
+            }
+        }
+
+        [Fact]
+        public void PointSourceLookUpFileWithoutItsTableGivesNoFlow()
+        {
+            string dir = Out(), g = Path.Combine(dir, "lu.shp");
+            using (var s = Sfr.Std(g, rating: false, ps: false))
+            {
+                s.Click("buttonGetPSDivLUFileName", P("ps_lu.csv"));
+                Assert.Equal(new[] { "Done making gridded stream " + g }, s.Click("buttonGridStream"));
+                MakeSfr(s, Path.Combine(dir, "lu.sfr"), Path.Combine(dir, "srd.txt"));
+            }
+        }
+
+        [Fact]
+        public void MakeSfrWithALookUpTableMissingFieldsSaysSoAndWritesNothing()
+        {
+            string dir = Out(), g = Path.Combine(dir, "bad.shp"), sfr = Path.Combine(dir, "bad.sfr"), srd = Path.Combine(dir, "srd.txt");
+            foreach (string e in new[] { ".shp", ".shx", ".dbf" })
+                File.Copy(Path.ChangeExtension(Gridded.Value.Shp, e), Path.ChangeExtension(g, e));
+            Dbf(Path.Combine(dir, "bad_LUT.dbf"), "StreamID,Seg,ICalc", new object[] { 0, 1, 1 });
+            using (var s = Sfr.Std(g, ps: false))
+            {
+                s.Click("buttonGetOutSFRFileName", sfr);
+                s.Click("buttonGetSRDTable", srd);
+                Assert.Equal(new[] { "These fields are missing from the lookup table.\n DivID ELEVDN ELEVUP ETSW HCOND1 HCOND2 InFlowId IUPSEG OutSeg PPTSW " +
+                    "RateID GeomID ROUGHCH RUNOFF THICKM1 THICKM2 WIDTH1 WIDTH2 DEPTH1 DEPTH2 IPRIOR\nPlease regrid the sream and try again." }, s.Click("buttonMakeSFR"));
+            }
+            Assert.False(File.Exists(sfr));
+            Assert.False(File.Exists(srd));
+        }
+
+        [Fact]
+        public void CheckWithNothingLoadedReportsWhatIsMissing()
+        {
+            string r = Path.Combine(Out(), "c.txt");
+            using (var s = new Sfr())
+            {
+                Assert.Equal(new[] { "Minimum length in cell is not set properly" }, s.Click("buttonCheck", r));
+                Assert.False(File.Exists(r));
+                Assert.Equal(new[] { "Check file written to " + r }, s.Set("textBoxMinimumLength", "1").Click("buttonCheck", r));
+            }
+            Assert.Equal(new[] { "Checking file to make SFR file.", "No model grid shapefile specified.", "No stream shapefile specified.", "No rating table specified.",
+                "No inflow shapefile specified.", "No inflow table specified.", "No diversion shapefile specified.", "No diversion table specified.", "*******", "" }, Lines(r));
+        }
+
+        [Fact]
+        public void LoadingSettingsClearsWhatTheFileDoesNotHold()
+        {
+            string dir = Out(), f = Path.Combine(dir, "min.txt");
+            using (var a = Sfr.Std(Path.Combine(dir, "g.shp"), rating: false, ps: false, points: false))
+                a.Click("buttonSaveToFile", f);
+            using (var s = Sfr.Std(Path.Combine(dir, "h.shp")))
+            {
+                s.Set("textBoxOptions", "OLD").Click("buttonLoadFile", f);
+                foreach (string t in new[] { "textBoxOptions", "textBoxInflowShapefileName", "textBoxDiversionTableName", "textBoxPSDivLUFileName", "textBoxRatingTableName" })
+                    Assert.Equal("", s[t].Text);
+                Assert.Empty(Items(s, "comboBoxInFlowIDField"));
+                foreach (string i in new[] { "_inflow", "_diversion", "_psDiversion", "_ratingTable" })
+                    Assert.Null(s.C<object>(i));
+                Assert.Equal(Path.Combine(dir, "g.shp"), s["textBoxGriddedStreamName"].Text);
+            }
+        }
+    }
+}
