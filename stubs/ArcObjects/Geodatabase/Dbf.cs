@@ -1,10 +1,12 @@
-// Stand-in for ArcObjects: dBASE III files as ArcGIS reads and writes them for shapefiles and dBASE tables.
+// Stand-in for ArcObjects: dBASE III files as ArcGIS reads and writes them for shapefiles and dBASE tables (through NTS's DbfReader/DbfWriter).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
+using NetTopologySuite.IO.Esri.Dbf;
+using NetTopologySuite.IO.Esri.Dbf.Fields;
 
 namespace ESRI.ArcGIS.Geodatabase
 {
@@ -14,11 +16,14 @@ namespace ESRI.ArcGIS.Geodatabase
         static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
 
         /// <summary>Numeric N(w,0) with w up to 10 is Integer (boxed Int32), other numerics Double, everything else String.</summary>
-        internal static FieldClass Field(string name, char type, int length, int scale) => new FieldClass
+        static FieldClass Field(DbfField d) => new FieldClass
         {
-            Name = name, Length = length, Scale = scale,
-            Type = type == 'N' || type == 'F' ? (scale == 0 && length <= 10 ? esriFieldType.esriFieldTypeInteger : esriFieldType.esriFieldTypeDouble) : esriFieldType.esriFieldTypeString
+            Name = d.Name, Length = d.Length, Scale = d.NumericScale,
+            Type = d is DbfNumericInt32Field ? esriFieldType.esriFieldTypeInteger : d is DbfNumericField ? esriFieldType.esriFieldTypeDouble : esriFieldType.esriFieldTypeString
         };
+
+        static DbfField Nts(FieldClass f) => f.Type == esriFieldType.esriFieldTypeInteger ? new DbfNumericInt32Field(f.Name, f.Length)
+            : f.Type == esriFieldType.esriFieldTypeDouble ? new DbfNumericDoubleField(f.Name, f.Length, f.Scale) : (DbfField)new DbfCharacterField(f.Name, f.Length);
 
         /// <summary>The dBASE field ArcGIS makes for a field of a new shapefile or table.</summary>
         internal static FieldClass Define(IField f)
@@ -26,99 +31,65 @@ namespace ESRI.ArcGIS.Geodatabase
             string name = f.Name.Length > 10 ? f.Name.Substring(0, 10) : f.Name;
             switch (f.Type)
             {
-                case esriFieldType.esriFieldTypeSmallInteger: return Field(name, 'N', 4, 0);
-                case esriFieldType.esriFieldTypeInteger: return Field(name, 'N', 9, 0);
-                case esriFieldType.esriFieldTypeSingle: return Field(name, 'N', 13, 11);
-                case esriFieldType.esriFieldTypeDouble: return Field(name, 'N', 19, 11);
-                default: return Field(name, 'C', f.Length > 0 ? Math.Min(f.Length, 254) : 50, 0);
+                case esriFieldType.esriFieldTypeSmallInteger: return Field(new DbfNumericInt32Field(name, 4));
+                case esriFieldType.esriFieldTypeInteger: return Field(new DbfNumericInt32Field(name, 9));
+                case esriFieldType.esriFieldTypeSingle: return Field(new DbfNumericDoubleField(name, 13, 11));
+                case esriFieldType.esriFieldTypeDouble: return Field(new DbfNumericDoubleField(name, 19, 11));
+                default: return Field(new DbfCharacterField(name, f.Length > 0 ? Math.Min(f.Length, 254) : 50));
             }
         }
 
-        /// <summary>Appends the file's fields to <paramref name="fields"/> and returns its records sized to all fields.</summary>
+        /// <summary>Appends the file's fields to <paramref name="fields"/> and returns its records (deleted ones too) sized to all fields; blanks read 0 or "".</summary>
         internal static List<object[]> Read(string path, FieldsClass fields)
         {
-            byte[] b = File.ReadAllBytes(path);
-            int n = BitConverter.ToInt32(b, 4), hl = BitConverter.ToUInt16(b, 8), rl = BitConverter.ToUInt16(b, 10), first = fields.FieldCount;
-            var offsets = new List<int>();
-            for (int p = 32, off = 1; p + 32 <= hl && b[p] != 0x0D; off += b[p + 16], p += 32)
-            {
-                fields.AddField(Field(Enc.GetString(b, p, 11).Split('\0')[0].Trim(), (char)b[p + 11], b[p + 16], b[p + 17]));
-                offsets.Add(off);
-            }
             var recs = new List<object[]>();
-            for (int r = 0, p = hl; r < n && p + rl <= b.Length; r++, p += rl)
+            using (var r = new DbfReader(path, Enc))
             {
-                var v = new object[fields.FieldCount];
-                for (int j = first; j < v.Length; j++)
+                int first = fields.FieldCount;
+                foreach (var f in r.Fields) fields.AddField(Field(f));
+                while (r.Read(out _))
                 {
-                    var f = (FieldClass)fields.list[j];
-                    v[j] = Parse(f, Enc.GetString(b, p + offsets[j - first], f.Length));
+                    var v = new object[fields.FieldCount];
+                    for (int j = first; j < v.Length; j++)
+                    {
+                        object x = r.Fields[j - first].Value;
+                        var t = fields.list[j].Type;
+                        v[j] = t == esriFieldType.esriFieldTypeInteger ? x ?? 0 : t == esriFieldType.esriFieldTypeDouble ? Convert.ToDouble(x ?? 0)
+                            : x is DateTime d ? d.ToString("yyyyMMdd", Inv) : x is bool b ? (b ? "T" : "F") : x ?? ""; // dates and logicals as the file holds them
+                    }
+                    recs.Add(v);
                 }
-                recs.Add(v);
             }
             return recs;
-        }
-
-        static object Parse(FieldClass f, string text)
-        {
-            if (f.Type == esriFieldType.esriFieldTypeString) return text.TrimEnd(' ', '\0');
-            double.TryParse(text.Trim(), NumberStyles.Float, Inv, out double d);
-            return f.Type == esriFieldType.esriFieldTypeInteger ? (object)(int)d : d;
-        }
-
-        static string Text(FieldClass f, object v)
-        {
-            string s = v as string ?? "";
-            if (f.Type != esriFieldType.esriFieldTypeString)
-            {
-                double d = Convert.ToDouble(v, Inv);
-                s = null;
-                for (int dec = f.Scale; dec >= 0 && (s == null || s.Length > f.Length); dec--) s = d.ToString("F" + dec, Inv);
-                if (s.Length > f.Length) s = d.ToString("0.#####E+0", Inv);
-                s = s.PadLeft(f.Length);
-            }
-            return s.Length > f.Length ? s.Substring(0, f.Length) : s.PadRight(f.Length);
         }
 
         /// <summary>The value as the field holds it once written and read back (ArcObjects converts strings and numbers as the field needs).</summary>
         internal static object Coerce(FieldClass f, object v)
         {
-            if (f.Type == esriFieldType.esriFieldTypeString) return Text(f, Convert.ToString(v)).TrimEnd();
-            string s = v as string;
+            string s = f.Type == esriFieldType.esriFieldTypeString ? Convert.ToString(v) : v as string;
+            if (f.Type == esriFieldType.esriFieldTypeString) return (s.Length > f.Length ? s.Substring(0, f.Length) : s).TrimEnd();
             double d = v == null || v is DBNull || s != null && s.Trim() == "" ? 0 : s != null ? double.Parse(s) : Convert.ToDouble(v);
-            return Parse(f, Text(f, d));
+            s = d.ToString(f.Scale > 0 ? "0." + new string('#', f.Scale) : "0", Inv); // as DbfWriter writes it: out of range throws, extra decimals are cut
+            int dot = s.IndexOf('.');
+            if (dot >= f.Length || dot < 0 && s.Length > f.Length) throw new ArgumentOutOfRangeException(f.Name, d, "Field value out of range.");
+            s = s.Length > f.Length ? s.Substring(0, f.Length) : s;
+            return f.Type == esriFieldType.esriFieldTypeInteger ? (object)int.Parse(s, Inv) : double.Parse(s, Inv);
         }
 
-        static byte[] Record(List<FieldClass> fields, object[] v, int first)
+        /// <summary>A dBASE file holding records [from, to) as DbfWriter writes it.</summary>
+        static byte[] Bytes(List<FieldClass> fields, List<object[]> recs, int from, int to, int first)
         {
-            return Enc.GetBytes(" " + string.Concat(fields.Select((f, j) => Text(f, v[first + j]))));
+            var m = new MemoryStream();
+            using (var w = new DbfWriter(m, fields.Select(Nts).ToList(), Enc))
+                for (int i = from; i < to; i++)
+                {
+                    for (int j = 0; j < fields.Count; j++) w.Fields[j].Value = recs[i][first + j];
+                    w.Write();
+                }
+            return m.ToArray();
         }
 
-        internal static void Write(string path, List<FieldClass> fields, List<object[]> recs, int first)
-        {
-            int hl = 33 + 32 * fields.Count;
-            var h = new byte[hl];
-            h[0] = 3;
-            h[1] = (byte)(DateTime.Now.Year - 1900); h[2] = (byte)DateTime.Now.Month; h[3] = (byte)DateTime.Now.Day;
-            BitConverter.GetBytes(recs.Count).CopyTo(h, 4);
-            BitConverter.GetBytes((ushort)hl).CopyTo(h, 8);
-            BitConverter.GetBytes((ushort)(1 + fields.Sum(f => f.Length))).CopyTo(h, 10);
-            for (int i = 0; i < fields.Count; i++)
-            {
-                int p = 32 + 32 * i;
-                Enc.GetBytes(fields[i].Name).CopyTo(h, p);
-                h[p + 11] = (byte)(fields[i].Type == esriFieldType.esriFieldTypeString ? 'C' : 'N');
-                h[p + 16] = (byte)fields[i].Length;
-                h[p + 17] = (byte)fields[i].Scale;
-            }
-            h[hl - 1] = 0x0D;
-            using (var s = new FileStream(path, FileMode.Create))
-            {
-                s.Write(h, 0, hl);
-                foreach (var v in recs) { var r = Record(fields, v, first); s.Write(r, 0, r.Length); }
-                s.WriteByte(0x1A);
-            }
-        }
+        internal static void Write(string path, List<FieldClass> fields, List<object[]> recs, int first) => File.WriteAllBytes(path, Bytes(fields, recs, 0, recs.Count, first));
 
         /// <summary>Writes record <paramref name="oid"/> in place, appending it (and any records before it the file lacks) at the end.</summary>
         internal static void Put(string path, List<FieldClass> fields, List<object[]> recs, int oid, int first)
@@ -127,13 +98,11 @@ namespace ESRI.ArcGIS.Geodatabase
             {
                 var h = new byte[12];
                 s.Read(h, 0, 12);
-                int n = BitConverter.ToInt32(h, 4), hl = BitConverter.ToUInt16(h, 8), rl = BitConverter.ToUInt16(h, 10);
-                s.Position = hl + (long)Math.Min(oid, n) * rl;
-                for (int i = Math.Min(oid, n); i <= oid; i++) { var r = Record(fields, recs[i], first); s.Write(r, 0, r.Length); }
-                if (oid < n) return;
-                s.WriteByte(0x1A);
-                s.Position = 4;
-                s.Write(BitConverter.GetBytes(oid + 1), 0, 4);
+                int n = BitConverter.ToInt32(h, 4), rl = BitConverter.ToUInt16(h, 10), from = Math.Min(oid, n), len = (oid + 1 - from) * rl;
+                var b = Bytes(fields, recs, from, oid + 1, first);
+                s.Position = BitConverter.ToUInt16(h, 8) + (long)from * rl;
+                s.Write(b, b.Length - 1 - len, oid < n ? len : len + 1); // the records, and the end mark when they are the last
+                if (oid >= n) { s.Position = 4; s.Write(BitConverter.GetBytes(oid + 1), 0, 4); }
             }
         }
     }
