@@ -3,15 +3,10 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Text;
 using System.Windows.Forms;
 using ESRI.ArcGIS.DataSourcesFile;
 using MNW2AddIn;
-using NetTopologySuite.Features;
 using NetTopologySuite.Geometries;
-using NetTopologySuite.IO.Esri;
-using NetTopologySuite.IO.Esri.Dbf;
-using NetTopologySuite.IO.Esri.Dbf.Fields;
 using Xunit;
 
 namespace Tests
@@ -42,40 +37,24 @@ namespace Tests
             string dir = Path.Combine(Path.GetTempPath(), "mnw2_" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             var wells = new List<object[]> { W("W1", 50, 150, 2), W("W 2", 250, 50, 2), W("W3", 150, 150, 1) };
-            Shp(dir, "wells", "WELLID,STARTSP,ENDSP", wells);
-            Shp(dir, "wells_err", "WELLID,STARTSP,ENDSP", wells.Concat(new[] { W("W4", 350, 150, 1), W("W5", 250, 150, 1) }));
+            TestData.Shp(dir, "wells", "WELLID,STARTSP,ENDSP", wells);
+            TestData.Shp(dir, "wells_err", "WELLID,STARTSP,ENDSP", wells.Concat(new[] { W("W4", 350, 150, 1), W("W5", 250, 150, 1) }));
             var f = new GeometryFactory();
-            Shp(dir, "grid", "ROW,COL", from r in Enumerable.Range(1, 2) from c in Enumerable.Range(1, 3)
+            TestData.Shp(dir, "grid", "ROW,COL", from r in Enumerable.Range(1, 2) from c in Enumerable.Range(1, 3)
                 select new object[] { f.ToGeometry(new Envelope(100 * (c - 1), 100 * c, 200 - 100 * r, 300 - 100 * r)), r, c });
-            Dbf(dir, "const", "WELLID,TOP,BOT,RW,RSKIN,KSKIN", new object[] { "W1", 60.0, 40.0, 0.5, 1.0, 10.0 },
+            TestData.Dbf(Path.Combine(dir, "const.dbf"), "WELLID,TOP,BOT,RW,RSKIN,KSKIN", new object[] { "W1", 60.0, 40.0, 0.5, 1.0, 10.0 },
                 new object[] { "W1", 100.0, 80.0, 0.5, 1.0, 10.0 }, new object[] { "W 2", 90.0, 70.0, 0.25, 0.75, 5.0 },
                 new object[] { "W3", 50.0, 30.0, 0.5, 1.0, 2.0 }, new object[] { "W3", 20.0, 25.0, 0.5, 1.0, 2.0 },
                 new object[] { "W4", 80.0, 60.0, 0.5, 1.0, 10.0 });
-            Dbf(dir, "pump_long", "WELLID,SP,Q", new object[] { "W1", 1, 500.0 }, new object[] { "W1", 2, 300.0 },
+            TestData.Dbf(Path.Combine(dir, "pump_long.dbf"), "WELLID,SP,Q", new object[] { "W1", 1, 500.0 }, new object[] { "W1", 2, 300.0 },
                 new object[] { "W1", 2, 200.0 }, new object[] { "W 2", 2, 250.0 }, new object[] { "W3", 1, 100.0 },
                 new object[] { "W3", 2, -999.0 }, new object[] { "W9", 1, 50.0 });
-            Dbf(dir, "pump_wide", "WELLID,SP001,SP002", new object[] { "W1", 500.0, 500.0 }, new object[] { "W 2", -999.0, 250.0 },
+            TestData.Dbf(Path.Combine(dir, "pump_wide.dbf"), "WELLID,SP001,SP002", new object[] { "W1", 500.0, 500.0 }, new object[] { "W 2", -999.0, 250.0 },
                 new object[] { "W3", 100.0, -999.0 }, new object[] { "W9", 50.0, -999.0 });
             return dir;
         }
 
         static object[] W(string id, double x, double y, int sp) => new object[] { new Point(x, y), id, sp, sp };
-
-        static void Shp(string dir, string name, string fields, IEnumerable<object[]> rows)
-        {
-            string[] n = fields.Split(',');
-            Shapefile.WriteAllFeatures(rows.Select(r => (IFeature)new Feature((Geometry)r[0],
-                new AttributesTable(n.Select((k, i) => new KeyValuePair<string, object>(k, r[i + 1]))))), Path.Combine(dir, name + ".shp"));
-        }
-
-        static void Dbf(string dir, string name, string fields, params object[][] rows)
-        {
-            string[] n = fields.Split(',');
-            var w = new DbfWriter(Path.Combine(dir, name + ".dbf"), n.Select((k, i) => DbfField.Create(k, rows[0][i].GetType())).ToList(), Encoding.ASCII);
-            foreach (object[] r in rows)
-                w.Write(n.Select((k, i) => new { k, v = r[i] }).ToDictionary(p => p.k, p => p.v));
-            w.Dispose();
-        }
 
         /// <summary>
         /// Starts the stand-in map application on the test data, which clicks the add-in's button; sets the form's
