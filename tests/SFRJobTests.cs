@@ -189,18 +189,24 @@ namespace Tests
         public void InflowAndDiversionTabFilesAreWritten()
         {
             string dir = Out(), it = Directory.CreateDirectory(Path.Combine(dir, "in")).FullName, dt = Directory.CreateDirectory(Path.Combine(dir, "div")).FullName;
-            using (var s = Sfr.Std(Gridded.Value.Shp, ps: false))
+            using (var s = Sfr.Std(Path.Combine(dir, "g.shp")))
             {
+                s.Click("buttonGridStream");
                 s.Set("checkBoxUseTabFiles", "1").Set("checkBoxUseDivTabFiles", "1");
                 Assert.Equal("400 600", s["textBoxInflowUnitNum"].Text + " " + s["textBoxDivUnitNum"].Text);
                 s.Click("buttonGetTabFolder", it);
                 s.Click("buttonGetDivTabFolder", dt);
                 s.Set("comboBoxInflowTabTimeField", "TIME").Set("comboBoxDivTabTimeField", "TIME");
+                // The point-source diversion PS1 (segment 4) has no tab file: its flow comes from its own table.
                 string[] f = MakeSfr(s, Path.Combine(dir, "t.sfr"), Path.Combine(dir, "srd.txt"));
                 Assert.Equal(new[] { "TABFILE 2 0 IGNORE_TIME SPBASIS", "1     EXTERNAL 400", "3     EXTERNAL 600", "TABNOPRINT 2", "1     1        1.0", "3     3        1.0" },
-                    f.Skip(7).Take(6));
+                    f.Skip(8).Take(6));
                 Assert.Contains("1 4 2 0 3 0.1 0.1 0.2 0.3", f);
                 Assert.Contains("3 0 2 1 -1 0.1 0 0 0", f);
+                Assert.Equal(new[] { "4 0 5 0 0 3.5 0 0 0", "4 0 5 0 0 4 0 0 0" }, f.Where(l => l.StartsWith("4 0 5")));
+                s.Set("checkBoxUseTabFiles", "0");
+                Assert.Equal(new[] { "TABFILE 1 0 IGNORE_TIME SPBASIS", "3     EXTERNAL 600", "TABNOPRINT 1", "3     3        1.0" },
+                    MakeSfr(s, Path.Combine(dir, "d.sfr"), Path.Combine(dir, "srd.txt")).Skip(8).Take(4));
                 s.Click("buttonClearInflowInfo");
                 s.Click("buttonClearDiversionInfo");
                 Assert.Null(s.C<object>("_inflow") ?? s.C<object>("_diversion"));
@@ -212,6 +218,7 @@ namespace Tests
             Assert.Equal(new[] { "data 400 IN1.txt", "" }, Lines(Path.Combine(it, "NameAdd.txt")));
             Assert.Equal(new[] { "0,5", "30,6", "" }, Lines(Path.Combine(dt, "D1.txt")));
             Assert.Equal(new[] { "data 600 D1.txt", "" }, Lines(Path.Combine(dt, "NameAdd.txt")));
+            Assert.Equal(new[] { "D1.txt", "NameAdd.txt" }, Directory.GetFiles(dt).Select(Path.GetFileName).OrderBy(n => n));
         }
 
         [Fact]

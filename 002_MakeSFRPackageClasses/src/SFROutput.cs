@@ -310,7 +310,7 @@ namespace MakeSFRPackageClasses
                 var indxList = new List<string>();
                 // get diversion ids from table
                 var qf = new QueryFilterClass();
-                qf.WhereClause = "DivID <> ''";
+                qf.WhereClause = "DivID <> '' AND DivOID <> -3";
                 var qcur = _lut.Search(qf, false);
                 var row = qcur.NextRow();
                 var divFieldIndex = qcur.FindField("DivID");
@@ -354,7 +354,7 @@ namespace MakeSFRPackageClasses
                 _inflowInfo.NumberOfSp = numOfStresses;
                 // get diversion ids from table
                 qf = new QueryFilterClass();
-                qf.WhereClause = "DivID <> ''";
+                qf.WhereClause = "DivID <> '' AND DivOID <> -3";
                 qcur = _lut.Search(qf, false);
                 row = qcur.NextRow();
                 var divFieldIndex = qcur.FindField("DivID");
@@ -366,8 +366,8 @@ namespace MakeSFRPackageClasses
                 }
                 _diversionInfo.DiversionTableFieldlist = diversionIndxList;
                 _diversionInfo.NumberOfSp = numOfStresses;
-                // This counts LUT rows with a non-empty ID on either side. For example, 3 inflow
-                // rows and 2 diversion rows give "TABFILE 5 0 IGNORE_TIME SPBASIS".
+                // This counts LUT rows with a non-empty ID on either side, point-source rows left out.
+                // For example, 3 inflow rows and 2 diversion rows give "TABFILE 5 0 IGNORE_TIME SPBASIS".
                 var nTab = inflowIndxList.Count + diversionIndxList.Count;
                 tabString = $"TABFILE {nTab} 0 IGNORE_TIME SPBASIS";
                 if (AddDocumentation)
@@ -424,7 +424,9 @@ namespace MakeSFRPackageClasses
                     stringBuilder.Append(factorfileLineString + "\n");
                 }
 
-                if (_diversionInfo != null && _diversionInfo.DiversionUseTab && !string.IsNullOrEmpty(id2))
+                // Point-source rows (DivOID "-3") take their flow from the point-source table in Part 6.
+                if (_diversionInfo != null && _diversionInfo.DiversionUseTab && !string.IsNullOrEmpty(id2) &&
+                    !row.Value[fields.DivOID].ToString().Trim().StartsWith("-3"))
                 {
                     var seg = row.Value[fields.Seg].ToString();
                     var tabFilelineString = string.Format("{0,-5} EXTERNAL {1,-5}", seg, _diversionInfo.GetDUnit(id2));
