@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using ESRI.ArcGIS.DataSourcesFile;
 using MNW2AddIn;
@@ -18,6 +19,7 @@ namespace Tests
             "W_2 -1 \nSKIN 0 0 1 0\n-1 -1 -1\n90 70 2 3 0.25 0.75 5\nW3 -1 \nSKIN 0 0 1 0\n-1 -1 -1\n50 30 1 2 0.5 1 2\n";
         const string Sp1 = "2\nW1 -500\nW3 -100\n", Sp2 = "2\nW1 -500\nW_2 -250\n";
         static readonly string Dir = MakeData();
+        static readonly List<string> Boxes = new List<string>();  // the text of each message box the last Job closed
         static readonly string[] HostArgs = { "wells.shp", "wells_err.shp", "grid.shp", "const.dbf", "pump_long.dbf", "pump_wide.dbf" };
 
         static readonly string[][] Defaults =
@@ -67,12 +69,16 @@ namespace Tests
             var settings = Defaults.Select(d => changes.FirstOrDefault(c => c[0] == d[0]) ?? d)
                 .Concat(changes.Where(c => !Defaults.Any(d => d[0] == c[0]))).Concat(new[] { new[] { "txtOutFile", outFile } });
             bool filled = false;
+            Boxes.Clear();
             var timer = new Timer { Interval = 50 };
             timer.Tick += (s, e) =>
             {
                 var forms = Application.OpenForms.Cast<Form>().ToList();
                 foreach (Form box in forms.Where(x => !(x is FormMakeMNW2)))
+                {
+                    Boxes.Add((string)box.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(box));
                     box.Close();
+                }
                 var form = forms.OfType<FormMakeMNW2>().FirstOrDefault();
                 if (form == null || filled)
                     return;
@@ -159,6 +165,21 @@ namespace Tests
             var none = new MNW2WellPumpage(table, "WELLID", "SP", "Q", -999, true, false);
             none.updatePumpageValues(null);
             Assert.Equal("0\n0\n", none.GetPumpage(1) + none.GetPumpage(2));
+        }
+
+        [Fact]
+        public void FormReportsErrorsOnlyWhenThereWereSome()
+        {
+            Job("ok.mnw2", new string[0][]);
+            Assert.Equal(new[] { "MNW2 file written to " + Path.Combine(Dir, "ok.mnw2") }, Boxes);
+            Job("bad.mnw2", new[] { S("cboWellLayer", "wells_err") });
+            Assert.Equal(new[] { "Errors written to " + Path.Combine(Dir, "bad_ERRORS.txt"), "MNW2 file written to " + Path.Combine(Dir, "bad.mnw2") + ", with errors" }, Boxes);
+        }
+
+        [Fact]
+        public void CancelledBrowseDialogGivesNoName()
+        {
+            Assert.Equal("", ArcMap_GISBrowseUtilities.BrowseForShapefile());
         }
     }
 }

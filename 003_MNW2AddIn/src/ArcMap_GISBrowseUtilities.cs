@@ -136,8 +136,8 @@ namespace MNW2AddIn
             foreach (IGxObjectFilter filter in filters)
                 objFilterCol.AddFilter(filter, false);
 
-            dialog.DoModalOpen(hWnd, out items);
-            IGxObject item = items.Next();
+            // A cancelled or closed dialog returns false and no enumerator.
+            IGxObject item = dialog.DoModalOpen(hWnd, out items) ? items.Next() : null;
             // An empty string, not null, is returned when nothing was selected.
             if (item == null) return "";
             else return item.FullName.ToString();

@@ -29,10 +29,11 @@ namespace ESRI.ArcGIS.CatalogUI
         bool AllowMultiSelect { set; }
         bool DoModalOpen(int parentWindow, out IEnumGxObject selection);
     }
+    /// <summary>There is no catalog to browse here, so the dialog closes as cancelled: false and no selection.</summary>
     public class GxDialogClass : IGxDialog, IGxObjectFilterCollection
     {
-        public bool AllowMultiSelect { set => throw StandIn.NotHeld(); }
-        public bool DoModalOpen(int parentWindow, out IEnumGxObject selection) => throw StandIn.NotHeld();
-        public void AddFilter(IGxObjectFilter filter, bool isDefault) => throw StandIn.NotHeld();
+        public bool AllowMultiSelect { set { } }
+        public bool DoModalOpen(int parentWindow, out IEnumGxObject selection) { selection = null; return false; }
+        public void AddFilter(IGxObjectFilter filter, bool isDefault) { }
     }
 }
