@@ -366,6 +366,7 @@ namespace MNW2AddIn
                     // that finds nothing, "FD" becomes the dataset name and "C:\w.gdb" the
                     // workspace.
                     sPath = getPathPieces(WSPath);
+                    if (sPath.Count == 1) return null;
                     string InFeatureDatasetName = (string)sPath[sPath.Count - 1];
                     WSPath = WSPath.Substring(0, WSPath.Length - InFeatureDatasetName.Length - 1);
                     IFeatureDataset feaDataset = GetFeatureDataset(WSPath, InFeatureDatasetName);
@@ -1608,7 +1609,12 @@ namespace MNW2AddIn
                 // A null queryFilter searches all features. false asks for a non-recycling cursor.
                 cursor = featureClass.Search(queryFilter, false);
                 // FindField returns -1 when the field is missing.
-                if (cursor.FindField(fieldName) == -1) return 0;
+                if (cursor.FindField(fieldName) == -1)
+                {
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(cursor))
+                        System.Runtime.InteropServices.Marshal.ReleaseComObject(cursor);
+                    return 0;
+                }
 
                 IDataStatistics dataStatistics = new DataStatisticsClass();
                 dataStatistics.Field = fieldName;

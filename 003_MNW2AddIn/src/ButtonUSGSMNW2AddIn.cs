@@ -17,8 +17,10 @@ namespace MNW2AddIn
         /// </summary>
         protected override void OnClick()
         {
-            FormMakeMNW2 fMNW2 = new FormMakeMNW2();
-            fMNW2.ShowDialog();
+            using (FormMakeMNW2 fMNW2 = new FormMakeMNW2())
+            {
+                fMNW2.ShowDialog();
+            }
         }
 
         protected override void OnUpdate()

@@ -49,17 +49,23 @@ namespace MNW2AddIn
             _constValues = new List<ConstructionValue>();
             ICursor cur = ConstTableVal.Search(null, false);
             IRow curRow;
-            while ((curRow = cur.NextRow()) != null)
+            try
             {
-                curRow.get_Value(TopOfPerf_i);
+                while ((curRow = cur.NextRow()) != null)
+                {
+                    curRow.get_Value(TopOfPerf_i);
 
-                ConstructionValue con = new ConstructionValue(curRow.get_Value(Wellid_i).ToString(), curRow.get_Value(TopOfPerf_i).ToString(), curRow.get_Value(BotOfPerf_i).ToString(), curRow.get_Value(WellRadius_i).ToString(), curRow.get_Value(SkinRadius_i).ToString(), curRow.get_Value(SkinK_i).ToString());
-                _constValues.Add(con);
+                    ConstructionValue con = new ConstructionValue(curRow.get_Value(Wellid_i).ToString(), curRow.get_Value(TopOfPerf_i).ToString(), curRow.get_Value(BotOfPerf_i).ToString(), curRow.get_Value(WellRadius_i).ToString(), curRow.get_Value(SkinRadius_i).ToString(), curRow.get_Value(SkinK_i).ToString());
+                    _constValues.Add(con);
+                }
             }
-            // The cursor is a COM object, so it is released here rather than left to garbage
-            // collection.
-            if (Marshal.IsComObject(cur))
-                Marshal.ReleaseComObject(cur);
+            finally
+            {
+                // The cursor is a COM object, so it is released here, also when a row fails,
+                // rather than left to garbage collection.
+                if (Marshal.IsComObject(cur))
+                    Marshal.ReleaseComObject(cur);
+            }
         }
 
         public int PerfCount

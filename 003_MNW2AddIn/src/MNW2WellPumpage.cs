@@ -90,7 +90,9 @@ namespace MNW2AddIn
                         _maxSPNum = Convert.ToInt32(statsResult.Maximum);
 
                         // A second cursor is opened because the statistics pass has already read
-                        // through the first one.
+                        // through the first one, which is released first.
+                        if (System.Runtime.InteropServices.Marshal.IsComObject(gwFluxCursor))
+                            System.Runtime.InteropServices.Marshal.ReleaseComObject(gwFluxCursor);
                         gwFluxCursor =
                             pumpTable.Search(null, false);
                         ESRI.ArcGIS.Geodatabase.IRow gwFluxFeature = gwFluxCursor.NextRow();
