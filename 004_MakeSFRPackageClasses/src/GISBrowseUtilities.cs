@@ -166,8 +166,8 @@ namespace MakeSFRPackageClasses
                 ieDialog.DoModalOpen(hWnd, out ieObject);
 
                 // With single selection only the first object matters. An empty string means
-                // nothing was picked.
-                IGxObject gxObject = ieObject.Next();
+                // nothing was picked; a cancelled dialog gives no enumerator at all.
+                IGxObject gxObject = ieObject == null ? null : ieObject.Next();
                 if (gxObject == null)
                 {
                     return "";
@@ -694,8 +694,7 @@ namespace MakeSFRPackageClasses
                     }
                     else
                     {
-                        if (inLayer is ICompositeLayer)
-                            inLayer = GetGroupFeatureLayer(inLayerName, inLayer as ICompositeLayer);
+                        inLayer = inLayer is ICompositeLayer ? GetGroupFeatureLayer(inLayerName, inLayer as ICompositeLayer) : null;
 
                         if (inLayer != null)
                             return inLayer;
@@ -1002,6 +1001,7 @@ namespace MakeSFRPackageClasses
                 // empty and returns 0 instead of failing inside DataStatistics.
                 if (fCursor.FindField(fieldName) == -1)
                 {
+                    if (Marshal.IsComObject(fCursor)) Marshal.ReleaseComObject(fCursor);
                     return 0;
                 }
                 DataStatisticsClass dataStatistics = new DataStatisticsClass();
