@@ -227,9 +227,9 @@ namespace MakeSFRPackageClasses
         {
             try
             {
-                // Any name containing ".mdb" anywhere is kept as given; otherwise the extension is
-                // appended, so "sfr" becomes "sfr.mdb".
-                if (!DatabaseName.Contains(".mdb"))
+                // Any name containing ".mdb" anywhere, in any case, is kept as given; otherwise the
+                // extension is appended, so "sfr" becomes "sfr.mdb".
+                if (!DatabaseName.ToLower().Contains(".mdb"))
                 {
                     DatabaseName = DatabaseName + ".mdb";
                 }
@@ -360,9 +360,9 @@ namespace MakeSFRPackageClasses
         {
             try
             {
-                // Any name containing ".gdb" anywhere is kept as given; otherwise "Model" becomes
-                // "Model.gdb".
-                if (!DatabaseName.Contains(".gdb"))
+                // Any name containing ".gdb" anywhere, in any case, is kept as given; otherwise
+                // "Model" becomes "Model.gdb".
+                if (!DatabaseName.ToLower().Contains(".gdb"))
                 {
                     DatabaseName = DatabaseName + ".gdb";
                 }
@@ -577,11 +577,10 @@ namespace MakeSFRPackageClasses
             IFeatureWorkspace pFeatureWorkspace = (IFeatureWorkspace)workspace; // Explicit Cast
 
             // By now, the featureClass has been tested for existence.  This returns existing featureclass.
-            if (File.Exists(Path.Combine(workspace.PathName, featureClassName)))
+            if (File.Exists(Path.Combine(workspace.PathName, featureClassName)) || File.Exists(Path.Combine(workspace.PathName, featureClassName + ".shp")))
             {
-                // Existence is judged by a file named exactly featureClassName in the workspace
-                // folder: for "C:\data" and "rivers.shp" the test looks for "C:\data\rivers.shp",
-                // and a name given without its extension does not match.
+                // Existence is judged by the shapefile in the workspace folder: for "C:\data" and
+                // "rivers.shp" or "rivers" the test finds "C:\data\rivers.shp".
                 featureClass = pFeatureWorkspace.OpenFeatureClass(featureClassName);
                 return featureClass;
             }
@@ -723,10 +722,10 @@ namespace MakeSFRPackageClasses
             IFeatureWorkspace pFeatureWorkspace = (IFeatureWorkspace)workspace;
 
             // By now, the tableName has been tested for existence. This returns existing table.
-            if (System.IO.File.Exists(System.IO.Path.Combine(workspace.PathName, tableName)))
+            if (System.IO.File.Exists(System.IO.Path.Combine(workspace.PathName, tableName)) || System.IO.File.Exists(System.IO.Path.Combine(workspace.PathName, tableName + ".dbf")))
             {
-                // Existence is tested by exact file name in the workspace folder, so "flows.dbf"
-                // matches but "flows" does not.
+                // Existence is tested by file name in the workspace folder, so "flows.dbf" and
+                // "flows" both find "flows.dbf".
                 return pFeatureWorkspace.OpenTable(tableName);
             }
 
@@ -1037,13 +1036,13 @@ namespace MakeSFRPackageClasses
             standaloneTable.Table = joinTable;
             IObjectClass tableClass = (standaloneTable as IDisplayTable).DisplayTable as IObjectClass;
             // Arguments follow the factory's order: origin class and its key field, then
-            // destination class and its foreign key field, which here puts layerField with the
-            // join table and tableField with the layer. The relationship exists only in memory,
+            // destination class and its foreign key field, so tableField goes with the join
+            // table and layerField with the layer. The relationship exists only in memory,
             // and the left outer join keeps every layer feature, with null join fields where no
             // row matches.
             IRelationshipClass relClass = new MemoryRelationshipClassFactoryClass().Open(
-                "TabletoLayer", tableClass, layerField,
-                layerClass, tableField, "forward", "backward",
+                "TabletoLayer", tableClass, tableField,
+                layerClass, layerField, "forward", "backward",
                 esriRelCardinality.esriRelCardinalityOneToMany);
             (featureLayer as IDisplayRelationshipClass).DisplayRelationshipClass(relClass, esriJoinType.esriLeftOuterJoin);
         }
