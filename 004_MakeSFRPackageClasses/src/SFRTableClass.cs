@@ -2,6 +2,7 @@ using ESRI.ArcGIS.Geodatabase;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.InteropServices;
 
 namespace MakeSFRPackageClasses
 {
@@ -14,6 +15,9 @@ namespace MakeSFRPackageClasses
         private ITable _table;
 
         List<string[]> _list;
+
+        // The object IDs of the table's rows in table order, so that row N is the N-th data row.
+        List<int> _oids;
 
       private bool _dotable ;
      private string _tablename ;
@@ -52,6 +56,11 @@ namespace MakeSFRPackageClasses
         {
            _list = null  ;
           _dotable = true ;
+          // Object IDs start at 1 in a geodatabase and at 0 in a dBASE table, and may have gaps.
+          _oids = new List<int>();
+          ICursor cursor = _table.Search(null, false);
+          for (IRow row = cursor.NextRow(); row != null; row = cursor.NextRow()) _oids.Add(row.OID);
+          if (Marshal.IsComObject(cursor)) Marshal.ReleaseComObject(cursor);
         }
      }
 
@@ -80,8 +89,9 @@ namespace MakeSFRPackageClasses
 
       if (_dotable)
         {
-        IRow currentrow = _table.GetRow(RowIndex);
-         if (currentrow != null )
+        // RowIndex is zero-based over data rows, as in the text path below.
+        IRow currentrow = _table.GetRow(_oids[RowIndex]);
+         if (currentrow != null && currentrow.Fields.FindField(FieldName) >= 0)
            {
            res = currentrow.get_Value(currentrow.Fields.FindField(FieldName)).ToString();
            }
