@@ -59,9 +59,9 @@ namespace MakeSFRPackageClasses
         /// </summary>
         public void LoadValue(string valueToLoad)
         {
-            // Only the text up to the next colon is kept, so "Constant:1:2" loads "1". An unknown
-            // prefix clears both parts.
-            string[] exp = valueToLoad.Split(':');
+            // Only the first colon separates, so "Constant:1:2" loads "1:2". An unknown prefix
+            // clears both parts.
+            string[] exp = valueToLoad.Split(new[] { ':' }, 2);
             switch (exp[0])
             {
                 case "Constant":
