@@ -441,6 +441,7 @@ namespace MakeSFRPackageClasses
                     heightStr += dRow.Value[dRow.Fields.FindField(_geomHeight)] + ",";
                     dRow = c.NextRow();
                 }
+                if (System.Runtime.InteropServices.Marshal.IsComObject(c)) System.Runtime.InteropServices.Marshal.ReleaseComObject(c);
                 // Removes the comma left after the last value. No matching rows leaves the string
                 // empty, and the method then returns "".
                 distStr = distStr.Trim(',');
