@@ -332,9 +332,9 @@ namespace MakeSFRPackageClasses
                 {
                     if (currentline.Contains("="))
                     {
-                        // Only the text between the first and second '=' is kept. Keys must match
+                        // Only the first '=' separates, so a value may hold '='. Keys must match
                         // exactly, with no trimming.
-                        var keyValPair = currentline.Split('=');
+                        var keyValPair = currentline.Split(new[] { '=' }, 2);
                         switch (keyValPair[0])
                         {
                             case "Geometry Table Name":
