@@ -413,6 +413,9 @@ namespace MakeSFRPackageClasses
                 // feature dataset inside a workspace one level further up. Example:
                 // "C:\data\db.gdb\ds\fc" looks for dataset "ds" in "C:\data\db.gdb".
                 theArray = getPathPieces(wsp);
+                // A parent with no separator (a drive such as "C:") has no workspace above it.
+                if (theArray.Count == 1)
+                    return null;
                 fd = (string)theArray[theArray.Count - 1];
                 theFC = GetFeatureClass(GetFeatureDataset(wsp.Substring(0, wsp.Length - fd.Length - 1),fd), fc);
                 return theFC;
