@@ -166,8 +166,8 @@ namespace MakeSFRPackageClasses
                 ieDialog.DoModalOpen(hWnd, out ieObject);
 
                 // With single selection only the first object matters. An empty string means
-                // nothing was picked.
-                IGxObject gxObject = ieObject.Next();
+                // nothing was picked; a cancelled dialog gives no enumerator at all.
+                IGxObject gxObject = ieObject == null ? null : ieObject.Next();
                 if (gxObject == null)
                 {
                     return "";
@@ -413,6 +413,9 @@ namespace MakeSFRPackageClasses
                 // feature dataset inside a workspace one level further up. Example:
                 // "C:\data\db.gdb\ds\fc" looks for dataset "ds" in "C:\data\db.gdb".
                 theArray = getPathPieces(wsp);
+                // A parent with no separator (a drive such as "C:") has no workspace above it.
+                if (theArray.Count == 1)
+                    return null;
                 fd = (string)theArray[theArray.Count - 1];
                 theFC = GetFeatureClass(GetFeatureDataset(wsp.Substring(0, wsp.Length - fd.Length - 1),fd), fc);
                 return theFC;
@@ -694,8 +697,7 @@ namespace MakeSFRPackageClasses
                     }
                     else
                     {
-                        if (inLayer is ICompositeLayer)
-                            inLayer = GetGroupFeatureLayer(inLayerName, inLayer as ICompositeLayer);
+                        inLayer = inLayer is ICompositeLayer ? GetGroupFeatureLayer(inLayerName, inLayer as ICompositeLayer) : null;
 
                         if (inLayer != null)
                             return inLayer;
@@ -1002,6 +1004,7 @@ namespace MakeSFRPackageClasses
                 // empty and returns 0 instead of failing inside DataStatistics.
                 if (fCursor.FindField(fieldName) == -1)
                 {
+                    if (Marshal.IsComObject(fCursor)) Marshal.ReleaseComObject(fCursor);
                     return 0;
                 }
                 DataStatisticsClass dataStatistics = new DataStatisticsClass();

@@ -332,9 +332,9 @@ namespace MakeSFRPackageClasses
                 {
                     if (currentline.Contains("="))
                     {
-                        // Only the text between the first and second '=' is kept. Keys must match
+                        // Only the first '=' separates, so a value may hold '='. Keys must match
                         // exactly, with no trimming.
-                        var keyValPair = currentline.Split('=');
+                        var keyValPair = currentline.Split(new[] { '=' }, 2);
                         switch (keyValPair[0])
                         {
                             case "Geometry Table Name":
@@ -441,6 +441,7 @@ namespace MakeSFRPackageClasses
                     heightStr += dRow.Value[dRow.Fields.FindField(_geomHeight)] + ",";
                     dRow = c.NextRow();
                 }
+                if (System.Runtime.InteropServices.Marshal.IsComObject(c)) System.Runtime.InteropServices.Marshal.ReleaseComObject(c);
                 // Removes the comma left after the last value. No matching rows leaves the string
                 // empty, and the method then returns "".
                 distStr = distStr.Trim(',');
