@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using MakeSFRPackageClasses;
+using NetTopologySuite.Geometries;
 using NewMakeSFRPackage_OWHM;
 using Xunit;
 using static Tests.TestData;
@@ -358,5 +359,20 @@ namespace Tests
                 "Using diversion shapefile " + P("div.shp"), "Using diversion table " + P("divs.dbf"), "*******",
                 "Stream OID=1 has a length of 120 which is less than the minimum length of 150", "" }, Lines(r));
         }
+
+        [Fact]
+        public void DiversionOfFarmZeroFlowsOnWhereItsStreamFlows()
+        {
+            string dir = Out(), g = Path.Combine(dir, "f0.shp");
+            Shp(dir, "div0", "DIVID,FARM,IPRIOR", new[] { new object[] { new Point(250, 150), "D1", 0, -1 } });
+            using (var s = Sfr.Std(g, rating: false, ps: false))
+            {
+                s.Click("buttonGetDiversionShapefile", Path.Combine(dir, "div0.shp"));
+                s.Set("comboBoxDiversionIDField", "DIVID").Set("comboBoxDiversionFarmIDField", "FARM").Set("comboBoxDiversionIPRIORField", "IPRIOR");
+                Assert.Equal(new[] { "Done making gridded stream " + g }, s.Click("buttonGridStream"));
+            }
+            Assert.Equal("Seg=3 DivOID=0 FarmID=0 OutSeg=2 IUPSEG=1", Lut(g, "Seg DivOID FarmID OutSeg IUPSEG").Last());
+        }
+
     }
 }

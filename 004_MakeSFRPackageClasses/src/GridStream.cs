@@ -8,6 +8,7 @@ using ESRI.ArcGIS.Geoprocessor;
 using ESRI.ArcGIS.DataManagementTools;
 using ESRI.ArcGIS.DataSourcesFile;
 using System.IO;
+using System.Runtime.InteropServices;
 
 namespace MakeSFRPackageClasses
 {
@@ -89,7 +90,7 @@ namespace MakeSFRPackageClasses
                 // Get temporary file name to split model grid by stream
                 string TempOutputFileName = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName().Split('.')[0] + ".shp");
                 // The second file shares the random stem of the first, with "_out" added.
-                string TempFileNameMultipartSinglePart = TempOutputFileName.Split('.')[0] + "_out.shp";
+                string TempFileNameMultipartSinglePart = Path.ChangeExtension(TempOutputFileName, null) + "_out.shp";
                 // With a debugger attached, the temporary files go next to the stream shapefile
                 // with the first free number and are not deleted at the end.
                 if (System.Diagnostics.Debugger.IsAttached)
@@ -454,6 +455,11 @@ namespace MakeSFRPackageClasses
 
                 // Saves every feature written since StartEditing.
                 wsEdit.StopEditing(true);
+
+                // The temporary shapefile is let go before it is deleted below.
+                if (Marshal.IsComObject(intersectCursor)) Marshal.ReleaseComObject(intersectCursor);
+                if (Marshal.IsComObject(intersectFeatureClass)) Marshal.ReleaseComObject(intersectFeatureClass);
+                if (Marshal.IsComObject(intersectWorkspace)) Marshal.ReleaseComObject(intersectWorkspace);
 
                 Delete myDelete = new Delete();
 
@@ -1396,9 +1402,9 @@ namespace MakeSFRPackageClasses
                             }
                             //farm 0 doesnt get diverted, but receives outlows from previous
                             QF = new QueryFilterClass();
-                            // Diversion rows with a positive farm that still have OutSeg 0 take
-                            // the OutSeg of the stream they divert from.
-                            QF.WhereClause = "DivOID > -1 AND OutSeg = 0 AND FarmID > 0";
+                            // Diversion rows of farm 0, or of a farm without a collector, that
+                            // still have OutSeg 0 take the OutSeg of the stream they divert from.
+                            QF.WhereClause = "DivOID > -1 AND OutSeg = 0 AND FarmID >= 0";
                             sortedCursor = outLUT.Search(QF, false);
                             while ((newRow = sortedCursor.NextRow()) != null)
                             {
