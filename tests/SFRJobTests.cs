@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -374,5 +375,19 @@ namespace Tests
             Assert.Equal("Seg=3 DivOID=0 FarmID=0 OutSeg=2 IUPSEG=1", Lut(g, "Seg DivOID FarmID OutSeg IUPSEG").Last());
         }
 
+        [Fact]
+        public void RatingTableKeepsDecimalPointsUnderADecimalCommaCulture()
+        {
+            string dir = Out();
+            using (var s = Sfr.Std(Gridded.Value.Shp, ps: false))
+            {
+                CultureInfo c = CultureInfo.CurrentCulture;
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                string[] f;
+                try { f = MakeSfr(s, Path.Combine(dir, "de.sfr"), Path.Combine(dir, "srd.txt")); }
+                finally { CultureInfo.CurrentCulture = c; }
+                Assert.Equal(new[] { "   5,10,20", "   0.5,1,1.5", "   4,5,6" }, f.SkipWhile(l => l != "   2.5 2 80").Skip(1).Take(3));
+            }
+        }
     }
 }

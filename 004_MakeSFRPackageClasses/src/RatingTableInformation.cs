@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using ESRI.ArcGIS.Geodatabase;
 
@@ -133,7 +134,7 @@ namespace MakeSFRPackageClasses
                     if (RatingTableLine.Contains("="))
                     {
                         // This is one of our lines...
-                        string[] SplitString = RatingTableLine.Split('=');
+                        string[] SplitString = RatingTableLine.Split(new[] { '=' }, 2);
                         switch (SplitString[0])
                         {
                             case "Rating Table Name":
@@ -208,10 +209,10 @@ namespace MakeSFRPackageClasses
                 while (pRow != null)
                 {
                     RatingCount++;
-                    // Each value is appended in its default string form followed by a comma.
-                    FlowStringLine += pRow.get_Value(pRow.Fields.FindField(_FlowField)) + ",";
-                    DepthStringLine += pRow.get_Value(pRow.Fields.FindField(_DepthField)) + ",";
-                    WidthStringLine += pRow.get_Value(pRow.Fields.FindField(_WidthField)) + ",";
+                    // Each value is appended in its invariant string form followed by a comma.
+                    FlowStringLine += Convert.ToString(pRow.get_Value(pRow.Fields.FindField(_FlowField)), CultureInfo.InvariantCulture) + ",";
+                    DepthStringLine += Convert.ToString(pRow.get_Value(pRow.Fields.FindField(_DepthField)), CultureInfo.InvariantCulture) + ",";
+                    WidthStringLine += Convert.ToString(pRow.get_Value(pRow.Fields.FindField(_WidthField)), CultureInfo.InvariantCulture) + ",";
                     pRow = pCursor.NextRow();
                 }
 
