@@ -18,6 +18,7 @@ namespace MakeSFRPackageClasses
     public class LakeInformation
     {
         private IFeatureClass _featureClassFC;
+        private string _shapefileName;
         /// <summary>
         /// The field in the shapefile containing the inflow location for the lake.
         /// </summary>
@@ -28,9 +29,14 @@ namespace MakeSFRPackageClasses
         /// </summary>
         public string OutflowField { get; set; }
         /// <summary>
-        /// The file location of the shapefile containing the lakes
+        /// The file location of the shapefile containing the lakes. A new path drops the feature
+        /// class opened from the old one.
         /// </summary>
-        public string ShapefileName { get; set; }
+        public string ShapefileName
+        {
+            get { return _shapefileName; }
+            set { _shapefileName = value; _featureClassFC = null; }
+        }
 
         /// <summary>
         /// The tolerance in feet the outflow point can be from the stream segment.
@@ -52,8 +58,7 @@ namespace MakeSFRPackageClasses
         /// <returns></returns>
         public ESRI.ArcGIS.Geodatabase.IFeatureClass GetFeatureClass()
         {
-            // The feature class is opened once and cached. Changing ShapefileName to another
-            // non-empty path keeps the old cached class; only an empty name clears it.
+            // The feature class is opened once and cached until ShapefileName is set again.
             if (ShapefileName == "")
             {
                 _featureClassFC = null;
@@ -129,7 +134,7 @@ namespace MakeSFRPackageClasses
                 {
                     if (saveString.Contains('='))
                     {
-                        var items = saveString.Split('=');
+                        var items = saveString.Split(new[] { '=' }, 2);
                         var key = items[0];
                         switch (key)
                         {

@@ -107,12 +107,14 @@ namespace MakeSFRPackageClasses
         public string GridShapefileName
         {
             get { return _GridShapefileName; }
-            // A path to a file that does not exist is ignored, and the previous value stays.
+            // A path to a file that does not exist is ignored, and the previous value stays. A new
+            // path drops the grid opened from the old one.
             set
             {
                 if (File.Exists(value))
                 {
                     _GridShapefileName = value;
+                    _ModelGridFC = null;
                 }
             }
         }
@@ -269,7 +271,7 @@ namespace MakeSFRPackageClasses
                     if (modelLine.Contains("="))
                     {
                         // This is one of our lines...
-                        string[] SplitString = modelLine.Split('=');
+                        string[] SplitString = modelLine.Split(new[] { '=' }, 2);
                         // Keys must match the text written by MakeSaveString exactly, including
                         // case. Nothing is trimmed, so spaces around '=' become part of the key or
                         // value.

@@ -65,7 +65,7 @@ namespace MakeSFRPackageClasses
                     if (PSDiversionLine.Contains("="))
                     {
                         // This is one of our lines...
-                        string[] SplitString = PSDiversionLine.Split(new char[] { '=' });
+                        string[] SplitString = PSDiversionLine.Split(new char[] { '=' }, 2);
                         switch (SplitString[0])
                         {
                             case "PS Lookup File Name":
