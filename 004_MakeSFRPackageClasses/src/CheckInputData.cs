@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using ESRI.ArcGIS.Geodatabase;
 using ESRI.ArcGIS.Carto;
@@ -213,6 +214,7 @@ namespace MakeSFRPackageClasses
                             goodOID.Add(streamFeature.OID);
                         }
                     }
+                    if (Marshal.IsComObject(streamCursor)) Marshal.ReleaseComObject(streamCursor);
                     // Exactly one matching stream is silent. Zero or several are reported.
                     if (goodOID.Count == 0)
                     {
@@ -268,6 +270,7 @@ namespace MakeSFRPackageClasses
                             goodOID.Add(streamFeature.OID);
                         }
                     }
+                    if (Marshal.IsComObject(streamCursor)) Marshal.ReleaseComObject(streamCursor);
                     if (goodOID.Count == 0)
                     {
                         s += "Inflow point " + inflowFeature.get_Value(inflowFeature.Fields.FindField(_inflowInfo.InflowIDField)) + " doesn't connect to a stream" + _inflowInfo.InflowShapefileName + "\n";
