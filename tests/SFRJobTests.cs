@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using MakeSFRPackageClasses;
+using NetTopologySuite.Geometries;
 using NewMakeSFRPackage_OWHM;
 using Xunit;
 using static Tests.TestData;
@@ -357,6 +359,35 @@ namespace Tests
                 "Using rating table " + P("rating.dbf"), "Using inflow shapefile " + P("inflow.shp"), "Using inflow table " + P("inflow.csv"),
                 "Using diversion shapefile " + P("div.shp"), "Using diversion table " + P("divs.dbf"), "*******",
                 "Stream OID=1 has a length of 120 which is less than the minimum length of 150", "" }, Lines(r));
+        }
+
+        [Fact]
+        public void DiversionOfFarmZeroFlowsOnWhereItsStreamFlows()
+        {
+            string dir = Out(), g = Path.Combine(dir, "f0.shp");
+            Shp(dir, "div0", "DIVID,FARM,IPRIOR", new[] { new object[] { new Point(250, 150), "D1", 0, -1 } });
+            using (var s = Sfr.Std(g, rating: false, ps: false))
+            {
+                s.Click("buttonGetDiversionShapefile", Path.Combine(dir, "div0.shp"));
+                s.Set("comboBoxDiversionIDField", "DIVID").Set("comboBoxDiversionFarmIDField", "FARM").Set("comboBoxDiversionIPRIORField", "IPRIOR");
+                Assert.Equal(new[] { "Done making gridded stream " + g }, s.Click("buttonGridStream"));
+            }
+            Assert.Equal("Seg=3 DivOID=0 FarmID=0 OutSeg=2 IUPSEG=1", Lut(g, "Seg DivOID FarmID OutSeg IUPSEG").Last());
+        }
+
+        [Fact]
+        public void RatingTableKeepsDecimalPointsUnderADecimalCommaCulture()
+        {
+            string dir = Out();
+            using (var s = Sfr.Std(Gridded.Value.Shp, ps: false))
+            {
+                CultureInfo c = CultureInfo.CurrentCulture;
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                string[] f;
+                try { f = MakeSfr(s, Path.Combine(dir, "de.sfr"), Path.Combine(dir, "srd.txt")); }
+                finally { CultureInfo.CurrentCulture = c; }
+                Assert.Equal(new[] { "   5,10,20", "   0.5,1,1.5", "   4,5,6" }, f.SkipWhile(l => l != "   2.5 2 80").Skip(1).Take(3));
+            }
         }
     }
 }
