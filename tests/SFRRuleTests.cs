@@ -1,6 +1,11 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using MakeSFRPackageClasses;
+using NetTopologySuite.IO.Esri;
+using NetTopologySuite.IO.Esri.Dbf.Fields;
+using NetTopologySuite.IO.Esri.Shapefiles.Writers;
 using Xunit;
 using static Tests.SFRJobTests;
 using static Tests.TestData;
@@ -137,6 +142,59 @@ namespace Tests
                 foreach (string i in new[] { "_inflow", "_diversion", "_psDiversion", "_ratingTable" })
                     Assert.Null(s.C<object>(i));
                 Assert.Equal(Path.Combine(dir, "g.shp"), s["textBoxGriddedStreamName"].Text);
+            }
+        }
+
+        [Fact]
+        public void StreamShapefileWithoutFeaturesIsRefused()
+        {
+            string empty = Path.Combine(Out(), "empty.shp");
+            Shapefile.OpenWrite(empty, new ShapefileWriterOptions(ShapeType.PolyLine, new DbfCharacterField("NAME", 10)) { Projection = Prj }).Dispose();
+            using (var s = new Sfr())
+            {
+                Assert.Equal(new[] { "Please select a line shapefile with at least one feature" }, s.Click("buttonGetStreamName", empty, null));
+                Assert.Null(s.C<object>("_streamInfo"));
+                Assert.Equal("", s["textBoxStreamName"].Text);
+            }
+        }
+
+        [Fact]
+        public void LeavingABoxWithBadOrMissingInputKeepsWhatIsStored()
+        {
+            // With nothing loaded, the inflow ID, the stream tolerance and the grid's elevation choice have nowhere to go.
+            using (var s = new Sfr())
+                s.Set("comboBoxInFlowIDField", "").Set("textBoxStreamTol", "5").Set("radioButtonReachElevation", "1");
+            // A tolerance that is not a number keeps the one stored.
+            using (var s = Sfr.Std(Path.Combine(Out(), "g.shp"), rating: false, ps: false))
+            {
+                s.Set("textBoxStreamTol", "abc");
+                Assert.Equal(5, s.C<StreamInformation>("_streamInfo").StreamTolerance);
+            }
+        }
+
+        [Fact]
+        public void AFailedGridOrOutputStepGivesTheTabsBack()
+        {
+            string dir = Out(), gone = Path.Combine(dir, "gone");
+            Directory.CreateDirectory(gone);
+            using (var s = Sfr.Std(Path.Combine(gone, "g.shp"), rating: false, ps: false))
+            {
+                // The folder of the gridded stream is gone when its settings are saved: the error is shown.
+                Directory.Delete(gone);
+                List<string> shown = s.Click("buttonGridStream");
+                Assert.Single(shown);
+                Assert.StartsWith("System.IO.DirectoryNotFoundException", shown[0]);
+            }
+            using (var s = Sfr.Std(Gridded.Value.Shp, ps: false))
+            {
+                // The folder of the SFR file is gone when it is written: the tab pages come back.
+                Directory.CreateDirectory(gone);
+                s.Click("buttonGetOutSFRFileName", Path.Combine(gone, "m.sfr"));
+                s.Click("buttonGetSRDTable", Path.Combine(dir, "srd.txt"));
+                Directory.Delete(gone);
+                Assert.Throws<DirectoryNotFoundException>(() => s.Click("buttonMakeSFR"));
+                Assert.True((bool)Sfr.Get(s["tabControl1"], "is_visible", typeof(Control)));
+                Assert.False((bool)Sfr.Get(s["panelProcessing"], "is_visible", typeof(Control)));
             }
         }
     }

@@ -3,6 +3,7 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
 using ESRI.ArcGIS.esriSystem;
@@ -21,20 +22,20 @@ namespace NewMakeSFRPackage_OWHM
         // get the rating table
         private void buttonGetRatingTable_Click(Object sender, EventArgs e)
         {
-            // If GetTable returns null, _ratingTable keeps the new name anyway, and
-            // checkForValidData then takes the rating-table branch ahead of any geometry table.
+            // If GetTable returns null, the earlier _ratingTable is kept.
             try
             {
                 openFileDialog1.Filter = Resources.FileDialogDBFFileFilter;
                 if (openFileDialog1.ShowDialog() == DialogResult.OK)
                 {
-                    // A new object replaces any earlier rating table, so fields chosen for a
-                    // previous table are not carried over.
-                    _ratingTable = new RatingTableInformation();
-                    _ratingTable.RatingTableName = openFileDialog1.FileName;
-                    ITable ratingTable = _ratingTable.GetTable(); // actually reading the table
+                    // A new object replaces any earlier rating table once it is read, so fields
+                    // chosen for a previous table are not carried over.
+                    RatingTableInformation ratingTableInfo = new RatingTableInformation();
+                    ratingTableInfo.RatingTableName = openFileDialog1.FileName;
+                    ITable ratingTable = ratingTableInfo.GetTable(); // actually reading the table
                     if (ratingTable != null)
                     {
+                        _ratingTable = ratingTableInfo;
 
                         textBoxRatingTableName.Text = _ratingTable.RatingTableName;
                         // Only string fields are offered for the rating ID. The other three lists
@@ -70,9 +71,17 @@ namespace NewMakeSFRPackage_OWHM
                     if (fc.ShapeType == esriGeometryType.esriGeometryPoint)
                     {
                         // Only the first feature's shape decides Z-awareness for the whole layer.
-                        // With no features, NextFeature returns null and the exception lands in
-                        // the catch below, which shows its text.
-                        IGeometry geometry = fc.Search(null, false).NextFeature().ShapeCopy;
+                        // A shapefile without features is refused like a wrong type.
+                        IFeatureCursor cursor = fc.Search(null, false);
+                        IFeature feature = cursor.NextFeature();
+                        if (Marshal.IsComObject(cursor)) Marshal.ReleaseComObject(cursor);
+                        if (feature == null)
+                        {
+                            MessageBox.Show("Please select a point shapefile with at least one feature");
+                            buttonGetInflowShapefile_Click(this, new System.EventArgs());
+                            return;
+                        }
+                        IGeometry geometry = feature.ShapeCopy;
                         if ((geometry as IZAware).ZAware)
                         {
                             // error message
@@ -158,7 +167,16 @@ namespace NewMakeSFRPackage_OWHM
                     IFeatureClass fc = MakeSFRPackageClasses.GISBrowseUtilities.GetFeatureClass(fullName);
                     if (fc.ShapeType == esriGeometryType.esriGeometryPoint)
                     {
-                        IGeometry geometry = fc.Search(null, false).NextFeature().ShapeCopy;
+                        IFeatureCursor cursor = fc.Search(null, false);
+                        IFeature feature = cursor.NextFeature();
+                        if (Marshal.IsComObject(cursor)) Marshal.ReleaseComObject(cursor);
+                        if (feature == null)
+                        {
+                            MessageBox.Show("Please select a point shapefile with at least one feature");
+                            buttonGetDiversionShapefile_Click(this, new System.EventArgs());
+                            return;
+                        }
+                        IGeometry geometry = feature.ShapeCopy;
                         if ((geometry as IZAware).ZAware)
                         {
                             // error message
@@ -576,33 +594,44 @@ namespace NewMakeSFRPackage_OWHM
                 int numOfSP;
                 Int32.TryParse(textBoxNumberOfSP.Text, out numOfSP);
 
-                // Settings are written before the long gridding run, so they are on disk even if
-                // MakeGriddedStream throws.
-                saveInfo(); // save the data
-
-                panelProcessing.Visible = true;
-                panelProcessing.Dock = DockStyle.Fill;
-
-                tabControl1.Visible = false;
-                // Lets the processing panel paint before the blocking call below runs on the UI
-                // thread.
-                Application.DoEvents();
-
-
-                GridStream gridStream=
-                new GridStream(_model,
-                               _streamInfo,
-                               _inflow,
-                               _diversion,
-                               _psDiversion,
-                               _lakeInfo);
-                gridStream.MakeGriddedStream(this.textBoxGriddedStreamName.Text, minLength);
-
-                if (!tabControl1.Visible)
+                try
                 {
-                    tabControl1.Visible = true;
-                    panelProcessing.Visible = false;
+                    // Settings are written before the long gridding run, so they are on disk even if
+                    // MakeGriddedStream throws.
+                    saveInfo(); // save the data
+
+                    panelProcessing.Visible = true;
+                    panelProcessing.Dock = DockStyle.Fill;
+
+                    tabControl1.Visible = false;
+                    // Lets the processing panel paint before the blocking call below runs on the UI
+                    // thread.
                     Application.DoEvents();
+
+
+                    GridStream gridStream=
+                    new GridStream(_model,
+                                   _streamInfo,
+                                   _inflow,
+                                   _diversion,
+                                   _psDiversion,
+                                   _lakeInfo);
+                    gridStream.MakeGriddedStream(this.textBoxGriddedStreamName.Text, minLength);
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show(ex.ToString());
+                    return;
+                }
+                finally
+                {
+                    // The tab pages come back whether or not gridding succeeded.
+                    if (!tabControl1.Visible)
+                    {
+                        tabControl1.Visible = true;
+                        panelProcessing.Visible = false;
+                        Application.DoEvents();
+                    }
                 }
 
                 MessageBox.Show("Done making gridded stream " + textBoxGriddedStreamName.Text);

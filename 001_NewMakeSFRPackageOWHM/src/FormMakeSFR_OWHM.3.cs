@@ -27,7 +27,6 @@ namespace NewMakeSFRPackage_OWHM
                 case "comboBoxRatingTableIDField":
                     _streamInfo.RatingTableIDField = this.comboBoxRatingTableIDField.Text;
                     break;
-                case "":
                 case "comboBoxGeometryIDField":
                     _streamInfo.GeometryIDField = this.comboBoxGeometryIDField.Text;
                     break;
@@ -471,6 +470,7 @@ namespace NewMakeSFRPackage_OWHM
                     _streamInfo.Or_InflowID = this.comboBoxNetInFlowID.Text;
                     _streamInfo.OverRideFields = true;
                     break;
+                case "":
                 default:
                     break;
             }
@@ -606,76 +606,82 @@ namespace NewMakeSFRPackage_OWHM
                     panelProcessing.Visible = true;
                     Application.DoEvents();
 
-                    SFROutput sfrOut = new SFROutput(textBoxGriddedStreamName.Text, _streamInfo, _model,
-                                                     _inflow, _diversion, _ratingTable, _geomTable,
-                                                     _psDiversion, _lakeInfo);
-
-                    // CheckLUT returns the names of the fields missing from the lookup table. An
-                    // empty or null result means every required field is present and the output
-                    // can go ahead.
-                    string missingFields = sfrOut.CheckLUT();
-                    if (string.IsNullOrEmpty(missingFields))
+                    try
                     {
-                        if (checkBoxUseUZ.Checked)
+                        SFROutput sfrOut = new SFROutput(textBoxGriddedStreamName.Text, _streamInfo, _model,
+                                                         _inflow, _diversion, _ratingTable, _geomTable,
+                                                         _psDiversion, _lakeInfo);
+
+                        // CheckLUT returns the names of the fields missing from the lookup table. An
+                        // empty or null result means every required field is present and the output
+                        // can go ahead.
+                        string missingFields = sfrOut.CheckLUT();
+                        if (string.IsNullOrEmpty(missingFields))
                         {
-                            // The unsaturated-zone file is written with option "3" unless
-                            // radioButtonISFROPT2 is checked, in which case "2" is used.
-                            string sfrOpt = "3";
-                            if (radioButtonISFROPT2.Checked)
-                            { sfrOpt = "2"; }
-                            sfrOut.MakeUZSFRFile(numStressPeriods, this.textBoxCONST.Text, this.textBoxDLEAK.Text,
-                                                this.textBoxISTCB1.Text, this.textBoxISTCB2.Text,
-                                                this.checkBoxAddDocumentation.Checked, this.textBoxOutSFRFileName.Text,
-                                                sfrOpt, textBoxNSTRAIL.Text, textBoxISUZN.Text,
-                                                textBoxNSFRESETS.Text, textBoxMinimumLength.Text);
+                            if (checkBoxUseUZ.Checked)
+                            {
+                                // The unsaturated-zone file is written with option "3" unless
+                                // radioButtonISFROPT2 is checked, in which case "2" is used.
+                                string sfrOpt = "3";
+                                if (radioButtonISFROPT2.Checked)
+                                { sfrOpt = "2"; }
+                                sfrOut.MakeUZSFRFile(numStressPeriods, this.textBoxCONST.Text, this.textBoxDLEAK.Text,
+                                                    this.textBoxISTCB1.Text, this.textBoxISTCB2.Text,
+                                                    this.checkBoxAddDocumentation.Checked, this.textBoxOutSFRFileName.Text,
+                                                    sfrOpt, textBoxNSTRAIL.Text, textBoxISUZN.Text,
+                                                    textBoxNSFRESETS.Text, textBoxMinimumLength.Text);
+                            }
+                            else
+                            {
+                                // Without the unsaturated zone, the standard file takes the free-text
+                                // options box and has no unsaturated-zone arguments.
+                                sfrOut.MakeSFR_OWHMFile(numStressPeriods, this.textBoxCONST.Text, this.textBoxDLEAK.Text,
+                                                    this.textBoxISTCB1.Text, this.textBoxISTCB2.Text,
+                                                    this.checkBoxAddDocumentation.Checked, this.textBoxOutSFRFileName.Text, 
+                                                    textBoxMinimumLength.Text, textBoxOptions.Text);
+                            }
+                            // The semi-routed deliveries table is written after either kind of SFR
+                            // file. The farm count comes from the numeric control, and its decimal
+                            // value is truncated to an int.
+                            sfrOut.MakeSemiRoutedDeliveriesTable(textBoxSRDTable.Text, (int)numericUpDownFarmCount.Value);
+
+                            // The form is restored before the message box appears, so the user sees
+                            // the tab pages again while reading the result.
+                            if (!(tabControl1.Visible))
+                            {
+                                tabControl1.Visible = true;
+                                panelProcessing.Visible = false;
+                                Application.DoEvents();
+                            }
+
+                            MessageBox.Show("Finished outputing SFR-OWHM package to " + textBoxOutSFRFileName.Text + "\n" +
+                                            "and outputing semi-routed deliveries table to " + textBoxSRDTable.Text);
                         }
+
                         else
                         {
-                            // Without the unsaturated zone, the standard file takes the free-text
-                            // options box and has no unsaturated-zone arguments.
-                            sfrOut.MakeSFR_OWHMFile(numStressPeriods, this.textBoxCONST.Text, this.textBoxDLEAK.Text,
-                                                this.textBoxISTCB1.Text, this.textBoxISTCB2.Text,
-                                                this.checkBoxAddDocumentation.Checked, this.textBoxOutSFRFileName.Text, 
-                                                textBoxMinimumLength.Text, textBoxOptions.Text);
-                        }
-                        // The semi-routed deliveries table is written after either kind of SFR
-                        // file. The farm count comes from the numeric control, and its decimal
-                        // value is truncated to an int.
-                        sfrOut.MakeSemiRoutedDeliveriesTable(textBoxSRDTable.Text, (int)numericUpDownFarmCount.Value);
+                            if (!(tabControl1.Visible))
+                            {
+                                tabControl1.Visible = true;
+                                panelProcessing.Visible = false;
+                                Application.DoEvents();
+                            }
 
-                        // The form is restored before the message box appears, so the user sees
-                        // the tab pages again while reading the result.
+                            // The missing field names are listed and no files are written, since both
+                            // output calls are inside the success branch.
+                            MessageBox.Show("These fields are missing from the lookup table.\n" + missingFields + "\nPlease regrid the sream and try again.");
+                        }
+                    }
+                    finally
+                    {
+                        // This final restore puts the tab pages back on any path that reached this
+                        // point with them still hidden, also when an output step throws. Unlike the
+                        // earlier restores, it does not call DoEvents.
                         if (!(tabControl1.Visible))
                         {
                             tabControl1.Visible = true;
                             panelProcessing.Visible = false;
-                            Application.DoEvents();
                         }
-
-                        MessageBox.Show("Finished outputing SFR-OWHM package to " + textBoxOutSFRFileName.Text + "\n" +
-                                        "and outputing semi-routed deliveries table to " + textBoxSRDTable.Text);
-                    }
-
-                    else
-                    {
-                        if (!(tabControl1.Visible))
-                        {
-                            tabControl1.Visible = true;
-                            panelProcessing.Visible = false;
-                            Application.DoEvents();
-                        }
-
-                        // The missing field names are listed and no files are written, since both
-                        // output calls are inside the success branch.
-                        MessageBox.Show("These fields are missing from the lookup table.\n" + missingFields + "\nPlease regrid the sream and try again.");
-                    }
-                    // This final restore puts the tab pages back on any path that reached this
-                    // point with them still hidden. Unlike the earlier restores, it does not call
-                    // DoEvents.
-                    if (!(tabControl1.Visible))
-                    {
-                        tabControl1.Visible = true;
-                        panelProcessing.Visible = false;
                     }
                 }
             }

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using System.Linq;
 using System.IO;
+using System.Runtime.InteropServices;
 
 using MakeSFRPackageClasses;
 using ESRI.ArcGIS.Geometry;
@@ -432,7 +433,10 @@ namespace NewMakeSFRPackage_OWHM
 
         private void comboBoxInFlowIDField_Validating(object sender, CancelEventArgs e)
         {
-            _inflow.InflowIDField = comboBoxInFlowIDField.Text;
+            if (_inflow != null)
+            {
+                _inflow.InflowIDField = comboBoxInFlowIDField.Text;
+            }
         }
 
         private void textBoxDiversionTolerance_Validating(object sender, CancelEventArgs e)
@@ -452,12 +456,18 @@ namespace NewMakeSFRPackage_OWHM
 
         private void comboBoxDiversionIDField_Validating(object sender, CancelEventArgs e)
         {
-            _diversion.DiversionIDField = comboBoxDiversionIDField.Text;
+            if (_diversion != null)
+            {
+                _diversion.DiversionIDField = comboBoxDiversionIDField.Text;
+            }
         }
 
         private void comboBoxDiversionFarmIDField_Validating(object sender, CancelEventArgs e)
         {
-            _diversion.FarmIDField = comboBoxDiversionFarmIDField.Text;
+            if (_diversion != null)
+            {
+                _diversion.FarmIDField = comboBoxDiversionFarmIDField.Text;
+            }
         }
 
         private void buttonCheck_Click(object sender, EventArgs e)
@@ -705,7 +715,10 @@ namespace NewMakeSFRPackage_OWHM
 
         private void comboBoxInflowTabTimeField_Validating(object sender, CancelEventArgs e)
         {
-            _inflow.InflowTabTimeField = comboBoxInflowTabTimeField.Text;
+            if (_inflow != null)
+            {
+                _inflow.InflowTabTimeField = comboBoxInflowTabTimeField.Text;
+            }
         }
 
         private void buttonGetDivTabFolder_Click(object sender, EventArgs e)
@@ -720,7 +733,10 @@ namespace NewMakeSFRPackage_OWHM
 
         private void comboBoxDivTabTimeField_Validating(object sender, CancelEventArgs e)
         {
-            _diversion.DiversionTabTimeField = comboBoxDivTabTimeField.Text;
+            if (_diversion != null)
+            {
+                _diversion.DiversionTabTimeField = comboBoxDivTabTimeField.Text;
+            }
         }
 
         private void checkBoxUseDivTabFiles_CheckedChanged(object sender, EventArgs e)
@@ -766,7 +782,10 @@ namespace NewMakeSFRPackage_OWHM
 
         private void comboBoxDiversionIPRIORField_Validating(object sender, CancelEventArgs e)
         {
-            _diversion.DiversionIPRIORField = comboBoxDiversionIPRIORField.Text;
+            if (_diversion != null)
+            {
+                _diversion.DiversionIPRIORField = comboBoxDiversionIPRIORField.Text;
+            }
         }
 
         private void buttonClearPSDiversionInfo_Click(object sender, EventArgs e)
@@ -836,7 +855,16 @@ namespace NewMakeSFRPackage_OWHM
                     if (fc.ShapeType == esriGeometryType.esriGeometryPoint)
                     {
                         // Z awareness is judged from the geometry of the first feature only.
-                        IZAware fShape = fc.Search(null, false).NextFeature().ShapeCopy as IZAware;
+                        IFeatureCursor cursor = fc.Search(null, false);
+                        IFeature feature = cursor.NextFeature();
+                        if (Marshal.IsComObject(cursor)) Marshal.ReleaseComObject(cursor);
+                        if (feature == null)
+                        {
+                            MessageBox.Show("Please select a point shapefile with at least one feature");
+                            buttonGetLakeShapefile_Click(this, new EventArgs());
+                            return;
+                        }
+                        IZAware fShape = feature.ShapeCopy as IZAware;
                         if (fShape.ZAware)
                         {
                             MessageBox.Show(Properties.Resources.ZAwareErrorMessage);

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Forms;
 using System.IO;
+using System.Runtime.InteropServices;
 using MakeSFRPackageClasses;
 using ESRI.ArcGIS.Geodatabase;
 using ESRI.ArcGIS.Geometry;
@@ -375,9 +376,18 @@ namespace NewMakeSFRPackage_OWHM
                 // re-opens the dialog below.
                 if (fc.ShapeType == esriGeometryType.esriGeometryPolyline)
                 {
-                    // The Z check reads only the first feature, so the shapefile must hold at
-                    // least one feature. The other features are assumed to match it.
-                    IZAware Z = fc.Search(null, false).NextFeature().ShapeCopy as IZAware;
+                    // The Z check reads only the first feature; the other features are assumed
+                    // to match it. A shapefile without features is refused like a wrong type.
+                    IFeatureCursor cursor = fc.Search(null, false);
+                    IFeature feature = cursor.NextFeature();
+                    if (Marshal.IsComObject(cursor)) Marshal.ReleaseComObject(cursor);
+                    if (feature == null)
+                    {
+                        MessageBox.Show("Please select a line shapefile with at least one feature");
+                        buttonGetStreamName_Click(this, new EventArgs());
+                        return;
+                    }
+                    IZAware Z = feature.ShapeCopy as IZAware;
                     if (Z.ZAware)
                     {
                         MessageBox.Show(Properties.Resources.ZAwareErrorMessage);
@@ -476,8 +486,17 @@ namespace NewMakeSFRPackage_OWHM
                     if (fc.ShapeType == esriGeometryType.esriGeometryPolygon)
                     {
                         // As with streams, only the first feature is checked for Z values, and an
-                        // empty shapefile is not handled before this line.
-                        IZAware Z = fc.Search(null, false).NextFeature().ShapeCopy as IZAware;
+                        // empty shapefile is refused.
+                        IFeatureCursor cursor = fc.Search(null, false);
+                        IFeature feature = cursor.NextFeature();
+                        if (Marshal.IsComObject(cursor)) Marshal.ReleaseComObject(cursor);
+                        if (feature == null)
+                        {
+                            MessageBox.Show("Please select a polygon shapefile with at least one feature");
+                            buttonGetModelGrid_Click(this, new EventArgs());
+                            return;
+                        }
+                        IZAware Z = feature.ShapeCopy as IZAware;
                         if (Z.ZAware)
                         {
                             MessageBox.Show(Properties.Resources.ZAwareErrorMessage);
@@ -519,14 +538,15 @@ namespace NewMakeSFRPackage_OWHM
         #region Validating Events
         /// <summary>
         /// Shared validating handler for the model grid controls. It copies the chosen field name
-        /// or option into _model. It never sets e.Cancel, so focus always moves on.
+        /// or option into _model, once a grid is loaded. It never sets e.Cancel, so focus always
+        /// moves on.
         /// </summary>
         private void validatingModel(object sender, CancelEventArgs e)
         {
             Control c = sender as Control;
             // Empty text is skipped, so clearing a combo box does not clear the name already
             // stored. The previous field stays in use.
-            if (c.Text.Length > 0)
+            if (c.Text.Length > 0 && _model != null)
             {
                 // Dispatch is by control Name, so renaming a control in the designer quietly stops
                 // its value from reaching _model.
@@ -636,16 +656,19 @@ namespace NewMakeSFRPackage_OWHM
         }
 
         /// <summary>
-        /// An empty box keeps the earlier StreamTolerance, and _streamInfo must already exist.
+        /// An empty box, text that is not a number or no stream information keeps the earlier
+        /// StreamTolerance, as the other tolerance boxes do.
         /// </summary>
         private void validatingStreamTol(object sender, CancelEventArgs e)
         {
-            if (textBoxStreamTol.Text.Length > 0)
+            double d;
+            // TryParse reads the text with the current culture's decimal separator.
+            if (textBoxStreamTol.Text.Length > 0 && double.TryParse(textBoxStreamTol.Text, out d))
             {
-                // double.Parse reads the text with the current culture's decimal separator. It
-                // throws FormatException for text that is not a number, and nothing in this
-                // handler catches it.
-                _streamInfo.StreamTolerance = double.Parse(textBoxStreamTol.Text);
+                if (_streamInfo != null)
+                {
+                    _streamInfo.StreamTolerance = d;
+                }
             }
         }
         #endregion
