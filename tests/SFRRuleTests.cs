@@ -197,5 +197,17 @@ namespace Tests
                 Assert.False((bool)Sfr.Get(s["panelProcessing"], "is_visible", typeof(Control)));
             }
         }
+
+        [Fact]
+        public void CancelledBrowseDialogGivesNoName()
+        {
+            // A failure shows its message box before it is rethrown: the timer closes it.
+            using (var t = new Timer { Interval = 50 })
+            {
+                t.Tick += (o, e) => Application.OpenForms.Cast<Form>().ToList().ForEach(f => f.Close());
+                t.Start();
+                Assert.Equal("", GISBrowseUtilities.BrowseForShapefile());
+            }
+        }
     }
 }
