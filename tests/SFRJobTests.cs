@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using MakeSFRPackageClasses;
+using NetTopologySuite.Geometries;
 using NewMakeSFRPackage_OWHM;
 using Xunit;
 using static Tests.TestData;
@@ -357,6 +358,64 @@ namespace Tests
                 "Using rating table " + P("rating.dbf"), "Using inflow shapefile " + P("inflow.shp"), "Using inflow table " + P("inflow.csv"),
                 "Using diversion shapefile " + P("div.shp"), "Using diversion table " + P("divs.dbf"), "*******",
                 "Stream OID=1 has a length of 120 which is less than the minimum length of 150", "" }, Lines(r));
+        }
+
+        /// <summary>The data lines after Part 1c up to the first Part 5 line ("N 0 0"): the reach lines.</summary>
+        static int Reaches(string[] f, int part1c) => Array.FindIndex(f, part1c + 1, l => l.EndsWith(" 0 0") && l.Split(' ').Length == 3) - part1c - 1;
+
+        [Fact]
+        public void NstrmCountsOnlyTheReachesLongerThanTheMinimumLength()
+        {
+            string dir = Out(), g = Gridded.Value.Shp;
+            using (var s = Sfr.Std(g, ps: false))
+            {
+                // Gridded at 1, written at 60: the two cells of length 50 are left out of Data Set 2.
+                s.Set("textBoxMinimumLength", "60");
+                string[] f = MakeSfr(s, Path.Combine(dir, "min.sfr"), Path.Combine(dir, "srd.txt"));
+                int i = Array.IndexOf(f, "TABNOPRINT 0") + 1;
+                Assert.Equal("6 3 0 0 1 0.0001 0 0", f[i]);
+                Assert.Equal(new[] { "1 1 1 1 1 80 100", "1 1 2 1 2 100 90", "1 2 3 2 2 70 50", "1 1 3 3 1 1 79.5", "1 1 3 3 2 1 79", "1 1 3 3 3 1 78.5", "3 0 0" },
+                    f.Skip(i + 1).Take(7));
+            }
+        }
+
+        [Fact]
+        public void PlainSfrFileWithoutUzCountsOnlyTheReachesLongerThanTheMinimumLength()
+        {
+            // The form keeps its UZ box and the stream's UZ flag together, so the plain SFR2 file that MakeUZSFRFile falls back
+            // to without UZ is written here from the library with the form's stream and grid settings.
+            string sfr = Path.Combine(Out(), "plain.sfr"), g = Gridded.Value.Shp;
+            using (var s = Sfr.Std(g, ps: false))
+                new SFROutput(g, s.C<StreamInformation>("_streamInfo"), s.C<ModelInformation>("_model"), null, null, null, null, null, null)
+                    .MakeUZSFRFile(2, "1", "0.0001", "0", "0", false, sfr, "3", "", "", "", "60");
+            string[] f = Lines(sfr);
+            int i = Array.IndexOf(f, "6, 3, 0, 0, 1, 0.0001, 0, 0");
+            Assert.True(i > 0, string.Join("\n", f));
+            Assert.Equal(6, Reaches(f, i));
+        }
+
+        [Fact]
+        public void CellByCellWritesAPieceShorterThanOneAsOneReachAsNstrmCounts()
+        {
+            string dir = Out(), g = Path.Combine(dir, "short.shp");
+            // Column 3 starts at x = 249.5, so stream A's last piece is 0.5 long.
+            double[] x = { 0, 100, 249.5, 350 };
+            Shp(dir, "grid", "LAY,ROW,COL,ELEV", from r in new[] { 1, 2 } from c in new[] { 1, 2, 3 } select new object[]
+                { new GeometryFactory().ToGeometry(new Envelope(x[c - 1], x[c], 200 - 100 * r, 300 - 100 * r)), 0, r, c, 110.0 - 10 * (3 * r + c - 3) });
+            using (var s = Sfr.Std(g, rating: false, ps: false, points: false))
+            {
+                s.Click("buttonGetModelGrid", Path.Combine(dir, "grid.shp"));
+                s.Set("comboBoxLayerField", "LAY").Set("comboBoxRowField", "ROW").Set("comboBoxColumnField", "COL").Set("comboBoxElevationField", "ELEV")
+                    .Set("checkBoxDoCellByCell", "1").Set("textBoxConductivityField", "0.7").Set("textBoxThicknessField", "1.2")
+                    .Set("textBoxUpDepth2", "0.5").Set("textBoxDnDepth2", "0.6").Set("textBoxMinimumLength", "0");
+                Assert.Equal(new[] { "Done making gridded stream " + g }, s.Click("buttonGridStream"));
+                Assert.Contains("1,3,1,1,3,0.5,80", Cells(g));
+                string[] f = MakeSfr(s, Path.Combine(dir, "short.sfr"), Path.Combine(dir, "srd.txt"));
+                int i = Array.IndexOf(f, "-5 2 0 0 1 0.0001 0 0 1");
+                Assert.True(i > 0, string.Join("\n", f));
+                Assert.Equal(5, Reaches(f, i));
+                Assert.Equal("1 1 3 1 3 0.5 80", string.Join(" ", f[i + 3].Split(' ').Take(7)));
+            }
         }
     }
 }

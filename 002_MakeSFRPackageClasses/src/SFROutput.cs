@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -105,7 +106,7 @@ namespace MakeSFRPackageClasses
             makePart1bb_2_3_4(AddDocumentation, ref otTxtStream);
 
             // Make Data Set 1c
-            makePart1c(CONSTValue, DLEAKValue, ISTCB1Value, ISTCB2Value, AddDocumentation, ref otTxtStream);
+            makePart1c(minLen, CONSTValue, DLEAKValue, ISTCB1Value, ISTCB2Value, AddDocumentation, ref otTxtStream);
 
             // DoCellByCell selects both the reach writer and the per-period writer. Part 1c has
             // already set the sign of NSTRM from the same flag.
@@ -459,21 +460,23 @@ namespace MakeSFRPackageClasses
             otTxtStream.Write(stringBuilder.ToString());
         }
 
-        private void makePart1c(string CONSTValue, string DLEAKValue, string ISTCB1Value, string ISTCB2Value, bool AddDocumentation, ref TextWriter otTxtStream)
+        private void makePart1c(double minLen, string CONSTValue, string DLEAKValue, string ISTCB1Value, string ISTCB2Value, bool AddDocumentation, ref TextWriter otTxtStream)
         {
-            //Determine NSTRM
+            //Determine NSTRM: the reach lines that Data Set 2 writes
             var qf1 = new QueryFilterClass();
-            qf1.WhereClause = "StrLength <> 1";
+            qf1.WhereClause = _streamInfo.DoCellByCell ? "StrLength <> 1" : "StrLength <> 1 AND StrLength > " + minLen.ToString(CultureInfo.InvariantCulture);
 
             var nSegments = _griddedStreamFc.FeatureCount(qf1);
 
             var qf2 = new QueryFilterClass();
-            qf2.WhereClause = "StrLength = 1";
+            qf2.WhereClause = _streamInfo.DoCellByCell ? "StrLength = 1" : "StrLength = 1 AND Reach = 1";
 
             // Each gridded feature whose StrLength is exactly 1 is written as three reaches in
-            // Data Set 2, so it counts three times here. With 40 features of other lengths and 5
+            // Data Set 2, so it counts three times here. Without cell-by-cell, makeStreamReach
+            // writes a length-1 feature only as reach 1 with no override fields, and any other
+            // feature only when it is longer than minLen. With 40 features of other lengths and 5
             // of length 1, NSTRM is 40 + 15 = 55, or -55 when DoCellByCell is set.
-            var nNonSegments = _griddedStreamFc.FeatureCount(qf2) * 3;   // 1-meter lengths report as three reaches
+            var nNonSegments = _streamInfo.OverRideFields && !_streamInfo.DoCellByCell ? 0 : _griddedStreamFc.FeatureCount(qf2) * 3;   // 1-meter lengths report as three reaches
 
             nSegments += nNonSegments;
 
@@ -1120,10 +1123,9 @@ namespace MakeSFRPackageClasses
                 segAndReach = segAndReach + row.Value[row.Fields.FindField("Slope")] + " ";
                 segAndReach = segAndReach + row.Value[row.Fields.FindField("STRTHICK")] + " ";
                 segAndReach = segAndReach + row.Value[row.Fields.FindField("STRHC1")];
-                // In cell-by-cell mode, a reach longer than 1 writes one line. Any other length,
-                // including 0 from an unparsable value, is split into reaches 1 to 3 with the same
-                // length and elevation.
-                if (reachLengthDouble > 1)
+                // In cell-by-cell mode, a reach of any length other than 1 writes one line. A
+                // length-1 reach is split into reaches 1 to 3 with the same length and elevation.
+                if (reachLengthDouble != 1)
                 {
                     var line = location + reach + " " + segAndReach;
                     if (AddDocumentation)

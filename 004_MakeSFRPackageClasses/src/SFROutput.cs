@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -29,7 +30,7 @@ namespace MakeSFRPackageClasses
                 minLen = 1.0;
             }
             TextWriter otTxtStream = new StreamWriter(OutputFileName, false);
-            makeHeader(numOfStresses, CONSTValue, DLEAKValue, ISTCB1Value, ISTCB2Value, AddDocumentation, ref otTxtStream);
+            makeHeader(numOfStresses, CONSTValue, DLEAKValue, ISTCB1Value, ISTCB2Value, AddDocumentation, minLen, ref otTxtStream);
 
             if (_streamInfo.DoCellByCell)
             {
@@ -117,7 +118,7 @@ namespace MakeSFRPackageClasses
         /// make their tables.
         /// </summary>
         private void makeHeader(int numOfStresses, string CONSTValue, string DLEAKValue, string ISTCB1Value,
-                                string ISTCB2Value, bool AddDocumentation, ref TextWriter otTxtStream)
+                                string ISTCB2Value, bool AddDocumentation, double minLen, ref TextWriter otTxtStream)
         {
             string header = "# SFR2 file created on " + DateTime.Now.ToLongDateString() + " at " +
                             DateTime.Now.ToLongTimeString() + "\n";
@@ -272,13 +273,15 @@ namespace MakeSFRPackageClasses
             }
 
             IQueryFilter filter = new QueryFilterClass();
-            filter.WhereClause = "StrLength <> 1";
+            filter.WhereClause = _streamInfo.DoCellByCell ? "StrLength <> 1" : "StrLength <> 1 AND StrLength > " + minLen.ToString(CultureInfo.InvariantCulture);
             int NSTRM = _griddedStreamFc.FeatureCount(filter);
-            filter = new QueryFilterClass { WhereClause = "StrLength = 1" };
+            filter = new QueryFilterClass { WhereClause = _streamInfo.DoCellByCell ? "StrLength = 1" : "StrLength = 1 AND Reach = 1" };
             // NSTRM counts every feature whose StrLength is exactly 1 three times, because the
-            // reach writer expands such a feature into three reach lines. Example: 40 features of
+            // reach writer expands such a feature into three reach lines. Without cell-by-cell,
+            // makeStreamReach writes a length-1 feature only as reach 1 with no override fields,
+            // and any other feature only when it is longer than minLen. Example: 40 features of
             // other lengths plus 5 of length 1 give 40 + 15 = 55.
-            NSTRM += (_griddedStreamFc.FeatureCount(filter))*3;
+            NSTRM += _streamInfo.OverRideFields && !_streamInfo.DoCellByCell ? 0 : (_griddedStreamFc.FeatureCount(filter))*3;
             if (_streamInfo.DoCellByCell)
             {
                 // In cell-by-cell mode NSTRM is negated and ISFROPT = 1 is appended to the same
