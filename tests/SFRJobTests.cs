@@ -417,5 +417,19 @@ namespace Tests
                 Assert.Equal("1 1 3 1 3 0.5 80", string.Join(" ", f[i + 3].Split(' ').Take(7)));
             }
         }
+
+        [Fact]
+        public void CellByCellWithARatingIdFieldButNoRatingTableWritesItsSegments()
+        {
+            string dir = Out(), g = Path.Combine(dir, "cbcr.shp");
+            using (var s = Sfr.Std(g, rating: false, ps: false, points: false))
+            {
+                s.Set("comboBoxRatingTableIDField", "RATEID").Set("checkBoxDoCellByCell", "1").Set("textBoxConductivityField", "0.7")
+                    .Set("textBoxThicknessField", "1.2").Set("textBoxUpDepth2", "0.5").Set("textBoxDnDepth2", "0.6");
+                Assert.Equal(new[] { "Done making gridded stream " + g }, s.Click("buttonGridStream"));
+                string[] f = MakeSfr(s, Path.Combine(dir, "cbcr.sfr"), Path.Combine(dir, "srd.txt"));
+                Assert.Equal(new[] { "1 4 2 0 0 0 0.1 0.2 0.3", "2 1 0 0 0 0.1 0.2 0.3 0.04" }, f.Where(l => l.StartsWith("1 4 ") || l.StartsWith("2 1 0 ")).Distinct());
+            }
+        }
     }
 }

@@ -1236,7 +1236,7 @@ namespace MakeSFRPackageClasses
                         inflowDebug = " FARM " + farmid + " COLLECTOR SEGMENT";
                 }
 
-                if (_streamInfo.HasRatingTable)
+                if (_streamInfo.HasRatingTable && _ratingTableInfo != null)
                 {
                     var rateId = row.Value[fields.RateID].ToString();
                     rv = _ratingTableInfo.GetRatingValues(rateId, AddDocumentation, true, out nstrpts);
