@@ -143,7 +143,7 @@ namespace MakeSFRPackageClasses
                 if (string.IsNullOrEmpty(ext))
                     tabfName = OutputFileName + "_PSTable.txt";
                 else
-                    tabfName = OutputFileName.Replace(ext, "_PSTable.txt");
+                    tabfName = Path.ChangeExtension(OutputFileName, null) + "_PSTable.txt";
 
                 TextWriter wr = new StreamWriter(tabfName, false);
                 //heading

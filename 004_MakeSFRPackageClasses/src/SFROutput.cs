@@ -60,7 +60,7 @@ namespace MakeSFRPackageClasses
                 }
                 else
                 {
-                    outputTableFileName = OutputFileName.Replace(ext, "_PSTable.txt");
+                    outputTableFileName = Path.ChangeExtension(OutputFileName, null) + "_PSTable.txt";
                 }
                 TextWriter psTextWriter = new StreamWriter(outputTableFileName, false);
                 psTextWriter.WriteLine("DiversionID,Segment");
