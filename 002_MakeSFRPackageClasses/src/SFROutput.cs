@@ -91,46 +91,51 @@ namespace MakeSFRPackageClasses
                 minLen = 1;
 
             TextWriter otTxtStream = new StreamWriter(OutputFileName, false);
-
-            // write interim header lines
-            makeHeaderComments(ref otTxtStream);
-
-            //write Options if not null or empty
-            if (!string.IsNullOrEmpty(Options))
-                otTxtStream.Write($"BEGIN OPTIONS\n{Options.Trim()}\nEND\n#\n");
-
-            //make Part1bb 1
-            makePart1bb_1(numOfStresses, AddDocumentation, ref otTxtStream);
-
-            //make Part1bb 2,3,4
-            makePart1bb_2_3_4(AddDocumentation, ref otTxtStream);
-
-            // Make Data Set 1c
-            makePart1c(minLen, CONSTValue, DLEAKValue, ISTCB1Value, ISTCB2Value, AddDocumentation, ref otTxtStream);
-
-            // DoCellByCell selects both the reach writer and the per-period writer. Part 1c has
-            // already set the sign of NSTRM from the same flag.
-            if (_streamInfo.DoCellByCell)
+            try
             {
-                // Make Data Set 2
-                makeStreamReachCellByCell(AddDocumentation, ref otTxtStream);
+                // write interim header lines
+                makeHeaderComments(ref otTxtStream);
 
-                // Make For EACH Stress Period
-                makeForEachStrssPeriodCellByCell(numOfStresses, AddDocumentation, ref otTxtStream);
+                //write Options if not null or empty
+                if (!string.IsNullOrEmpty(Options))
+                    otTxtStream.Write($"BEGIN OPTIONS\n{Options.Trim()}\nEND\n#\n");
+
+                //make Part1bb 1
+                makePart1bb_1(numOfStresses, AddDocumentation, ref otTxtStream);
+
+                //make Part1bb 2,3,4
+                makePart1bb_2_3_4(AddDocumentation, ref otTxtStream);
+
+                // Make Data Set 1c
+                makePart1c(minLen, CONSTValue, DLEAKValue, ISTCB1Value, ISTCB2Value, AddDocumentation, ref otTxtStream);
+
+                // DoCellByCell selects both the reach writer and the per-period writer. Part 1c has
+                // already set the sign of NSTRM from the same flag.
+                if (_streamInfo.DoCellByCell)
+                {
+                    // Make Data Set 2
+                    makeStreamReachCellByCell(AddDocumentation, ref otTxtStream);
+
+                    // Make For EACH Stress Period
+                    makeForEachStrssPeriodCellByCell(numOfStresses, AddDocumentation, ref otTxtStream);
+                }
+                else
+                {
+                    // Make Data Set 2
+                    makeStreamReach(minLen, AddDocumentation, ref otTxtStream);
+
+                    // Make For EACH Stress Period
+                    makeForEachStrssPeriod(numOfStresses, AddDocumentation, ref otTxtStream);
+                }
+
+                //flush file (the finally block closes it)
+                otTxtStream.Flush();
             }
-            else
+            finally
             {
-                // Make Data Set 2
-                makeStreamReach(minLen, AddDocumentation, ref otTxtStream);
-
-                // Make For EACH Stress Period
-                makeForEachStrssPeriod(numOfStresses, AddDocumentation, ref otTxtStream);
+                otTxtStream.Close();
+                otTxtStream.Dispose();
             }
-
-            //flush and close file
-            otTxtStream.Flush();
-            otTxtStream.Close();
-            otTxtStream.Dispose();
 
             // write ps div table
             if (_psDiversionInfo != null)
@@ -146,27 +151,33 @@ namespace MakeSFRPackageClasses
                     tabfName = Path.ChangeExtension(OutputFileName, null) + "_PSTable.txt";
 
                 TextWriter wr = new StreamWriter(tabfName, false);
-                //heading
-                wr.WriteLine("DiversionID,Segment");                             
+                try
+                {
+                    //heading
+                    wr.WriteLine("DiversionID,Segment");                             
 
-                // Only LUT rows with DivOID -3 are listed, one "DiversionID,Segment" line each.
-                var qf = new QueryFilterClass
-                {
-                    WhereClause = "DivOID = -3"
-                };
-                var qcur = _lut.Search(qf, false);
-                var lutFields = new LUTFieldIndexes(qcur);
-                var row = qcur.NextRow();
-                while (row != null)
-                {
-                    var diversionid = row.Value[lutFields.DivId].ToString().Trim();
-                    var seg = row.Value[lutFields.Seg].ToString().Trim();
-                    wr.WriteLine(diversionid + "," + seg);
-                    row = qcur.NextRow();
+                    // Only LUT rows with DivOID -3 are listed, one "DiversionID,Segment" line each.
+                    var qf = new QueryFilterClass
+                    {
+                        WhereClause = "DivOID = -3"
+                    };
+                    var qcur = _lut.Search(qf, false);
+                    var lutFields = new LUTFieldIndexes(qcur);
+                    var row = qcur.NextRow();
+                    while (row != null)
+                    {
+                        var diversionid = row.Value[lutFields.DivId].ToString().Trim();
+                        var seg = row.Value[lutFields.Seg].ToString().Trim();
+                        wr.WriteLine(diversionid + "," + seg);
+                        row = qcur.NextRow();
+                    }
+
+                    wr.Flush();
                 }
-
-                wr.Flush();
-                wr.Close();
+                finally
+                {
+                    wr.Close();
+                }
             }
         }
 

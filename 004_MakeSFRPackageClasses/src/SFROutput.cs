@@ -30,22 +30,28 @@ namespace MakeSFRPackageClasses
                 minLen = 1.0;
             }
             TextWriter otTxtStream = new StreamWriter(OutputFileName, false);
-            makeHeader(numOfStresses, CONSTValue, DLEAKValue, ISTCB1Value, ISTCB2Value, AddDocumentation, minLen, ref otTxtStream);
+            try
+            {
+                makeHeader(numOfStresses, CONSTValue, DLEAKValue, ISTCB1Value, ISTCB2Value, AddDocumentation, minLen, ref otTxtStream);
 
-            if (_streamInfo.DoCellByCell)
-            {
-                makeStreamReachCellByCell(AddDocumentation, ref otTxtStream);
-                makeForEachStrssPeriodCellByCell(numOfStresses, AddDocumentation, ref otTxtStream);
+                if (_streamInfo.DoCellByCell)
+                {
+                    makeStreamReachCellByCell(AddDocumentation, ref otTxtStream);
+                    makeForEachStrssPeriodCellByCell(numOfStresses, AddDocumentation, ref otTxtStream);
+                }
+                else
+                {
+                    makeStreamReach(minLen, AddDocumentation, ref otTxtStream);
+                    makeForEachStrssPeriod(numOfStresses, AddDocumentation, ref otTxtStream);
+                }
+                // The main file is closed before the point-source table is written.
+                otTxtStream.Flush();
             }
-            else
+            finally
             {
-                makeStreamReach(minLen, AddDocumentation, ref otTxtStream);
-                makeForEachStrssPeriod(numOfStresses, AddDocumentation, ref otTxtStream);
+                otTxtStream.Close();
+                otTxtStream.Dispose();
             }
-            // The main file is closed before the point-source table is written.
-            otTxtStream.Flush();
-            otTxtStream.Close();
-            otTxtStream.Dispose();
             if (_psDiversionInfo != null)
             {
 
@@ -63,22 +69,28 @@ namespace MakeSFRPackageClasses
                     outputTableFileName = Path.ChangeExtension(OutputFileName, null) + "_PSTable.txt";
                 }
                 TextWriter psTextWriter = new StreamWriter(outputTableFileName, false);
-                psTextWriter.WriteLine("DiversionID,Segment");
-                IQueryFilter queryFilter = new QueryFilterClass();
-                // Writes one line per point-source diversion row, giving its DivID and Seg.
-                queryFilter.WhereClause = "DivOID = -3";
-                ICursor cursor = _lut.Search(queryFilter, false);
-                LUTFieldIndexes luTFieldIndexes = new LUTFieldIndexes(cursor);
-                IRow row = cursor.NextRow();
-                while (row != null)
+                try
                 {
-                    string divOID = row.get_Value(luTFieldIndexes.DivId).ToString().Trim();
-                    string seg = row.get_Value(luTFieldIndexes.Seg).ToString().Trim();
-                    psTextWriter.WriteLine(divOID + "," + seg);
-                    row = cursor.NextRow();
+                    psTextWriter.WriteLine("DiversionID,Segment");
+                    IQueryFilter queryFilter = new QueryFilterClass();
+                    // Writes one line per point-source diversion row, giving its DivID and Seg.
+                    queryFilter.WhereClause = "DivOID = -3";
+                    ICursor cursor = _lut.Search(queryFilter, false);
+                    LUTFieldIndexes luTFieldIndexes = new LUTFieldIndexes(cursor);
+                    IRow row = cursor.NextRow();
+                    while (row != null)
+                    {
+                        string divOID = row.get_Value(luTFieldIndexes.DivId).ToString().Trim();
+                        string seg = row.get_Value(luTFieldIndexes.Seg).ToString().Trim();
+                        psTextWriter.WriteLine(divOID + "," + seg);
+                        row = cursor.NextRow();
+                    }
+                    psTextWriter.Flush();
                 }
-                psTextWriter.Flush();
-                psTextWriter.Close();
+                finally
+                {
+                    psTextWriter.Close();
+                }
             }
         }
 
@@ -89,20 +101,25 @@ namespace MakeSFRPackageClasses
             if (_streamInfo.DoUZ)
             {
                 TextWriter otTxtStream = new StreamWriter(OutputFileName, false);
+                try
+                {
+                    // IRTFLG is always written as 0 from this caller.
+                    makeUZHeader(CONSTValue, DLEAKValue,
+                                 ISTCB1Value, ISTCB2Value, AddDocumentation, ISFROPT, NSTRAIL, ISUZN, NSFRESETS, "0",
+                                 ref otTxtStream);
 
-                // IRTFLG is always written as 0 from this caller.
-                makeUZHeader(CONSTValue, DLEAKValue,
-                             ISTCB1Value, ISTCB2Value, AddDocumentation, ISFROPT, NSTRAIL, ISUZN, NSFRESETS, "0",
-                             ref otTxtStream);
+                    makeUZStreamReach(AddDocumentation, ISFROPT, ref otTxtStream);
 
-                makeUZStreamReach(AddDocumentation, ISFROPT, ref otTxtStream);
-
-                // The unsaturated-zone file uses the standard per-period writer, not the
-                // cell-by-cell one.
-                makeForEachStrssPeriod(numOfStresses, AddDocumentation, ref otTxtStream);
-                otTxtStream.Flush();
-                otTxtStream.Close();
-                otTxtStream.Dispose();
+                    // The unsaturated-zone file uses the standard per-period writer, not the
+                    // cell-by-cell one.
+                    makeForEachStrssPeriod(numOfStresses, AddDocumentation, ref otTxtStream);
+                    otTxtStream.Flush();
+                }
+                finally
+                {
+                    otTxtStream.Close();
+                    otTxtStream.Dispose();
+                }
             }
             else
             {
