@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -29,22 +30,28 @@ namespace MakeSFRPackageClasses
                 minLen = 1.0;
             }
             TextWriter otTxtStream = new StreamWriter(OutputFileName, false);
-            makeHeader(numOfStresses, CONSTValue, DLEAKValue, ISTCB1Value, ISTCB2Value, AddDocumentation, ref otTxtStream);
+            try
+            {
+                makeHeader(numOfStresses, CONSTValue, DLEAKValue, ISTCB1Value, ISTCB2Value, AddDocumentation, minLen, ref otTxtStream);
 
-            if (_streamInfo.DoCellByCell)
-            {
-                makeStreamReachCellByCell(AddDocumentation, ref otTxtStream);
-                makeForEachStrssPeriodCellByCell(numOfStresses, AddDocumentation, ref otTxtStream);
+                if (_streamInfo.DoCellByCell)
+                {
+                    makeStreamReachCellByCell(AddDocumentation, ref otTxtStream);
+                    makeForEachStrssPeriodCellByCell(numOfStresses, AddDocumentation, ref otTxtStream);
+                }
+                else
+                {
+                    makeStreamReach(minLen, AddDocumentation, ref otTxtStream);
+                    makeForEachStrssPeriod(numOfStresses, AddDocumentation, ref otTxtStream);
+                }
+                // The main file is closed before the point-source table is written.
+                otTxtStream.Flush();
             }
-            else
+            finally
             {
-                makeStreamReach(minLen, AddDocumentation, ref otTxtStream);
-                makeForEachStrssPeriod(numOfStresses, AddDocumentation, ref otTxtStream);
+                otTxtStream.Close();
+                otTxtStream.Dispose();
             }
-            // The main file is closed before the point-source table is written.
-            otTxtStream.Flush();
-            otTxtStream.Close();
-            otTxtStream.Dispose();
             if (_psDiversionInfo != null)
             {
 
@@ -59,25 +66,31 @@ namespace MakeSFRPackageClasses
                 }
                 else
                 {
-                    outputTableFileName = OutputFileName.Replace(ext, "_PSTable.txt");
+                    outputTableFileName = Path.ChangeExtension(OutputFileName, null) + "_PSTable.txt";
                 }
                 TextWriter psTextWriter = new StreamWriter(outputTableFileName, false);
-                psTextWriter.WriteLine("DiversionID,Segment");
-                IQueryFilter queryFilter = new QueryFilterClass();
-                // Writes one line per point-source diversion row, giving its DivID and Seg.
-                queryFilter.WhereClause = "DivOID = -3";
-                ICursor cursor = _lut.Search(queryFilter, false);
-                LUTFieldIndexes luTFieldIndexes = new LUTFieldIndexes(cursor);
-                IRow row = cursor.NextRow();
-                while (row != null)
+                try
                 {
-                    string divOID = row.get_Value(luTFieldIndexes.DivId).ToString().Trim();
-                    string seg = row.get_Value(luTFieldIndexes.Seg).ToString().Trim();
-                    psTextWriter.WriteLine(divOID + "," + seg);
-                    row = cursor.NextRow();
+                    psTextWriter.WriteLine("DiversionID,Segment");
+                    IQueryFilter queryFilter = new QueryFilterClass();
+                    // Writes one line per point-source diversion row, giving its DivID and Seg.
+                    queryFilter.WhereClause = "DivOID = -3";
+                    ICursor cursor = _lut.Search(queryFilter, false);
+                    LUTFieldIndexes luTFieldIndexes = new LUTFieldIndexes(cursor);
+                    IRow row = cursor.NextRow();
+                    while (row != null)
+                    {
+                        string divOID = row.get_Value(luTFieldIndexes.DivId).ToString().Trim();
+                        string seg = row.get_Value(luTFieldIndexes.Seg).ToString().Trim();
+                        psTextWriter.WriteLine(divOID + "," + seg);
+                        row = cursor.NextRow();
+                    }
+                    psTextWriter.Flush();
                 }
-                psTextWriter.Flush();
-                psTextWriter.Close();
+                finally
+                {
+                    psTextWriter.Close();
+                }
             }
         }
 
@@ -88,20 +101,25 @@ namespace MakeSFRPackageClasses
             if (_streamInfo.DoUZ)
             {
                 TextWriter otTxtStream = new StreamWriter(OutputFileName, false);
+                try
+                {
+                    // IRTFLG is always written as 0 from this caller.
+                    makeUZHeader(CONSTValue, DLEAKValue,
+                                 ISTCB1Value, ISTCB2Value, AddDocumentation, ISFROPT, NSTRAIL, ISUZN, NSFRESETS, "0",
+                                 ref otTxtStream);
 
-                // IRTFLG is always written as 0 from this caller.
-                makeUZHeader(CONSTValue, DLEAKValue,
-                             ISTCB1Value, ISTCB2Value, AddDocumentation, ISFROPT, NSTRAIL, ISUZN, NSFRESETS, "0",
-                             ref otTxtStream);
+                    makeUZStreamReach(AddDocumentation, ISFROPT, ref otTxtStream);
 
-                makeUZStreamReach(AddDocumentation, ISFROPT, ref otTxtStream);
-
-                // The unsaturated-zone file uses the standard per-period writer, not the
-                // cell-by-cell one.
-                makeForEachStrssPeriod(numOfStresses, AddDocumentation, ref otTxtStream);
-                otTxtStream.Flush();
-                otTxtStream.Close();
-                otTxtStream.Dispose();
+                    // The unsaturated-zone file uses the standard per-period writer, not the
+                    // cell-by-cell one.
+                    makeForEachStrssPeriod(numOfStresses, AddDocumentation, ref otTxtStream);
+                    otTxtStream.Flush();
+                }
+                finally
+                {
+                    otTxtStream.Close();
+                    otTxtStream.Dispose();
+                }
             }
             else
             {
@@ -117,7 +135,7 @@ namespace MakeSFRPackageClasses
         /// make their tables.
         /// </summary>
         private void makeHeader(int numOfStresses, string CONSTValue, string DLEAKValue, string ISTCB1Value,
-                                string ISTCB2Value, bool AddDocumentation, ref TextWriter otTxtStream)
+                                string ISTCB2Value, bool AddDocumentation, double minLen, ref TextWriter otTxtStream)
         {
             string header = "# SFR2 file created on " + DateTime.Now.ToLongDateString() + " at " +
                             DateTime.Now.ToLongTimeString() + "\n";
@@ -272,13 +290,15 @@ namespace MakeSFRPackageClasses
             }
 
             IQueryFilter filter = new QueryFilterClass();
-            filter.WhereClause = "StrLength <> 1";
+            filter.WhereClause = _streamInfo.DoCellByCell ? "StrLength <> 1" : "StrLength <> 1 AND StrLength > " + minLen.ToString(CultureInfo.InvariantCulture);
             int NSTRM = _griddedStreamFc.FeatureCount(filter);
-            filter = new QueryFilterClass { WhereClause = "StrLength = 1" };
+            filter = new QueryFilterClass { WhereClause = _streamInfo.DoCellByCell ? "StrLength = 1" : "StrLength = 1 AND Reach = 1" };
             // NSTRM counts every feature whose StrLength is exactly 1 three times, because the
-            // reach writer expands such a feature into three reach lines. Example: 40 features of
+            // reach writer expands such a feature into three reach lines. Without cell-by-cell,
+            // makeStreamReach writes a length-1 feature only as reach 1 with no override fields,
+            // and any other feature only when it is longer than minLen. Example: 40 features of
             // other lengths plus 5 of length 1 give 40 + 15 = 55.
-            NSTRM += (_griddedStreamFc.FeatureCount(filter))*3;
+            NSTRM += _streamInfo.OverRideFields && !_streamInfo.DoCellByCell ? 0 : (_griddedStreamFc.FeatureCount(filter))*3;
             if (_streamInfo.DoCellByCell)
             {
                 // In cell-by-cell mode NSTRM is negated and ISFROPT = 1 is appended to the same
