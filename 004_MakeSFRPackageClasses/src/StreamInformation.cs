@@ -5,6 +5,7 @@ using ESRI.ArcGIS.Geoprocessor;
 using ESRI.ArcGIS.Geodatabase;
 using ESRI.ArcGIS.DataManagementTools;
 using System.IO;
+using System.Runtime.InteropServices;
 
 namespace MakeSFRPackageClasses
 {
@@ -67,7 +68,12 @@ namespace MakeSFRPackageClasses
             set
             {
                 // A path to a file that does not exist is ignored, and the previous name is kept.
-                if (File.Exists(value)) _StreamShapefileName = value;
+                // A new name drops the layer opened for the old one.
+                if (File.Exists(value))
+                {
+                    _StreamShapefileName = value;
+                    _StreamFC = null;
+                }
             }
         }
 
@@ -421,6 +427,8 @@ namespace MakeSFRPackageClasses
             _THTI = new FieldValuePair();
             _EPS = new FieldValuePair();
             _UHC = new FieldValuePair();
+            _Conductivity = new FieldValuePair();
+            _Thickness = new FieldValuePair();
         }
 
         /// <summary>
@@ -460,6 +468,7 @@ namespace MakeSFRPackageClasses
                         res = false;
                     }
                 }
+                if (Marshal.IsComObject(getshape)) Marshal.ReleaseComObject(getshape);
             }
 
             return res;
@@ -621,6 +630,7 @@ namespace MakeSFRPackageClasses
             addField(ref FieldList, Or_Upelev);
             addField(ref FieldList, Or_Dnelev);
             addField(ref FieldList, Or_DivID);
+            addField(ref FieldList, Or_InflowID);
 
     return FieldList;
         }
