@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using System.Runtime.InteropServices;
 using ESRI.ArcGIS.Geodatabase;
 using ESRI.ArcGIS.Geometry;
 using System.IO;
@@ -124,8 +126,8 @@ namespace MakeSFRPackageClasses
         }
 
         /// <summary>
-        /// NaN tolerance means "not set" to hasRequiredFields and MakeSaveString. Tab settings,
-        /// FarmIDField and the unit map are not reset here.
+        /// NaN tolerance means "not set" to hasRequiredFields and MakeSaveString; int.MinValue
+        /// does the same for the start unit. FarmIDField and the unit map are not reset here.
         /// </summary>
         private void initializeAllLocalVariables()
         {
@@ -136,6 +138,10 @@ namespace MakeSFRPackageClasses
             _DiversionTolerance = Double.NaN;
             _DiversionShapefileName = "";
             _DiversionTableName = "";
+            _DiversionUseTab = false;
+            _DiversionTabFolder = "";
+            _DiversionStartUnitNum = int.MinValue;
+            _DiversionTabTimeField = "";
         }
 
         /// <summary>
@@ -290,6 +296,7 @@ namespace MakeSFRPackageClasses
                     diversionFeature = cursor.NextFeature();
                 }
             }
+            if (Marshal.IsComObject(cursor)) Marshal.ReleaseComObject(cursor);
             return s;
         }
 
@@ -462,11 +469,11 @@ namespace MakeSFRPackageClasses
                                     {
                                         Double curvalue, addvalue;
                                         // A "0" or an unparsable value leaves the running sum as
-                                        // it is.
+                                        // it is; a running sum that fails to parse counts as 0.
                                         if (_DiversionTable.GetRowValue(i, part).Trim() != "0" && 
-                                            Double.TryParse(filecontent[unitkey][time],out curvalue) &&
                                             Double.TryParse(_DiversionTable.GetRowValue(i,part),out addvalue))
                                         {
+                                            Double.TryParse(filecontent[unitkey][time], out curvalue);
                                             curvalue = curvalue + addvalue;
                                             filecontent[unitkey][time] = curvalue.ToString();
                                         }
@@ -500,12 +507,13 @@ namespace MakeSFRPackageClasses
                 {
                     string filename = idvalue.Key + ".txt";
                     namestring += "data " + _DiversionTableUnits[idvalue.Key] + " " + filename + "\n";
-                    // Existing files with the same name are overwritten.
+                    // Existing files with the same name are overwritten. Numbers are written with a
+                    // decimal point whatever the culture, since the comma separates them.
                     using (var sw = new StreamWriter(Path.Combine(_DiversionTabFolder,filename)))
                     {
                         foreach (var time in idvalue.Value)
                         {
-                            sw.WriteLine(time.Key.ToString() + "," + time.Value);                            
+                            sw.WriteLine(time.Key.ToString(CultureInfo.InvariantCulture) + "," + time.Value.Replace(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator, "."));
                         }
                     }
                 }

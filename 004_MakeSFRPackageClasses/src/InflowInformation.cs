@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using ESRI.ArcGIS.esriSystem;
 using ESRI.ArcGIS.Geodatabase;
 using ESRI.ArcGIS.Geometry;
@@ -249,8 +251,8 @@ namespace MakeSFRPackageClasses
                     foreach (var ID in _InflowTableUnits.Keys)// for each inflow ID.
                     {
                         // For a comma-joined ID the listed columns are added together at each
-                        // time. A zero entry adds nothing, and an entry that fails to parse is
-                        // skipped.
+                        // time. A zero entry adds nothing, an entry that fails to parse is
+                        // skipped, and a sum so far that fails to parse counts as 0.
                         if (ID.Contains(','))
                         {
                             foreach (var item in ID.Split(','))
@@ -269,9 +271,9 @@ namespace MakeSFRPackageClasses
                                 {
                                     double v1, v2;
                                     if (_InflowTable.GetRowValue(r, item).Trim() != "0" &&
-                                        double.TryParse(dict2DFlow[ID][time], out v1) && 
                                         double.TryParse(_InflowTable.GetRowValue(r, item), out v2))
                                     {
+                                        double.TryParse(dict2DFlow[ID][time], out v1);
                                         v1 += v2;
                                         dict2DFlow[ID][time] = v1.ToString();
                                     }
@@ -299,14 +301,15 @@ namespace MakeSFRPackageClasses
                 foreach (var item in dict2DFlow)
                 {
                     // Commas become underscores, so "A,B" is written to "A_B.txt" in the tab
-                    // folder. An existing file with that name is overwritten.
+                    // folder. An existing file with that name is overwritten. Numbers are written
+                    // with a decimal point whatever the culture, since the comma separates them.
                     var fileName = item.Key.Replace(',','_') + ".txt";
                     newIdFiles += "data " + _InflowTableUnits[item.Key] + " " + fileName + "\n";
                     using (var sw = new StreamWriter(Path.Combine(_InflowTabFolder, fileName)))
                     {
                         foreach (var line in item.Value)
                         {
-                            sw.WriteLine(line.Key.ToString() + "," + line.Value);
+                            sw.WriteLine(line.Key.ToString(CultureInfo.InvariantCulture) + "," + line.Value.Replace(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator, "."));
                         }
                     }
                 }
@@ -408,10 +411,11 @@ namespace MakeSFRPackageClasses
             // atleast one of the reg inflows are entered or all tab entered
             if (_InflowUseTab)
             {
-                // In tab mode a folder plus a start unit of 0 or more is enough on its own, even
-                // when the direct inputs are incomplete.
+                // In tab mode the table plus a folder and a start unit of 0 or more is enough on
+                // its own, even when the other direct inputs are incomplete.
                 val = val ||
-                    (!string.IsNullOrEmpty(_InflowTabFolder) &&
+                    (!string.IsNullOrEmpty(_InflowTableName) &&
+                    !string.IsNullOrEmpty(_InflowTabFolder) &&
                     _InflowStartUnitNum >= 0
                     );
             }
@@ -548,6 +552,7 @@ namespace MakeSFRPackageClasses
                     thisFeature = cur.NextFeature();
                 }
             }
+            if (Marshal.IsComObject(cur)) Marshal.ReleaseComObject(cur);
             return retString;
         }
 
