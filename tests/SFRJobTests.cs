@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using MakeSFRPackageClasses;
+using NetTopologySuite.Geometries;
 using NewMakeSFRPackage_OWHM;
 using Xunit;
 using static Tests.TestData;
@@ -357,6 +359,30 @@ namespace Tests
                 "Using rating table " + P("rating.dbf"), "Using inflow shapefile " + P("inflow.shp"), "Using inflow table " + P("inflow.csv"),
                 "Using diversion shapefile " + P("div.shp"), "Using diversion table " + P("divs.dbf"), "*******",
                 "Stream OID=1 has a length of 120 which is less than the minimum length of 150", "" }, Lines(r));
+        }
+
+        [Fact]
+        public void TabFilesSumJoinedInflowsAndKeepDecimalPointsUnderACommaCulture()
+        {
+            string dir = Out(), g = Path.Combine(dir, "g.shp");
+            Shp(dir, "in2", "INID", new[] { new object[] { new Point(20, 150), "IN1" }, new object[] { new Point(22, 150), "IN2" } });
+            File.WriteAllText(Path.Combine(dir, "in2.csv"), "SP,TIME,IN1,IN2\n1,0,,4\n2,30,2,3\n");
+            Dbf(Path.Combine(dir, "divf.dbf"), "SP,TIME,D1", new object[] { 1, 0.5, 5.5 }, new object[] { 2, 30.5, 6.25 });
+            using (var s = Sfr.Std(g, rating: false, ps: false))
+            {
+                s.Click("buttonGetInflowShapefile", Path.Combine(dir, "in2.shp"));
+                s.Set("comboBoxInFlowIDField", "INID").Click("buttonGetInflowTable", Path.Combine(dir, "in2.csv"));
+                s.Click("buttonGetDiversionTable", Path.Combine(dir, "divf.dbf"));
+                Assert.Equal(new[] { "Done making gridded stream " + g }, s.Click("buttonGridStream"));
+                s.Set("checkBoxUseTabFiles", "1").Set("checkBoxUseDivTabFiles", "1").Set("comboBoxInflowTabTimeField", "TIME").Set("comboBoxDivTabTimeField", "TIME");
+                s.Click("buttonGetTabFolder", dir);
+                s.Click("buttonGetDivTabFolder", Directory.CreateDirectory(Path.Combine(dir, "div")).FullName);
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                try { MakeSfr(s, Path.Combine(dir, "t.sfr"), Path.Combine(dir, "srd.txt")); }
+                finally { CultureInfo.CurrentCulture = CultureInfo.InvariantCulture; }
+            }
+            Assert.Equal(new[] { "0,4", "30,5", "" }, Lines(Path.Combine(dir, "IN1_IN2.txt")));
+            Assert.Equal(new[] { "0.5,5.5", "30.5,6.25", "" }, Lines(Path.Combine(dir, "div", "D1.txt")));
         }
     }
 }

@@ -139,5 +139,43 @@ namespace Tests
                 Assert.Equal(Path.Combine(dir, "g.shp"), s["textBoxGriddedStreamName"].Text);
             }
         }
+
+        [Fact]
+        public void InflowTabSettingsWhoseTableIsGoneAskForTheTable()
+        {
+            string dir = Out(), t = Path.Combine(dir, "in.csv"), f = Path.Combine(dir, "tab.txt");
+            File.Copy(P("inflow.csv"), t);
+            using (var a = Sfr.Std(Path.Combine(dir, "g.shp"), rating: false, ps: false))
+            {
+                a.Click("buttonGetInflowTable", t);
+                a.Set("checkBoxUseTabFiles", "1").Set("comboBoxInflowTabTimeField", "TIME").Click("buttonGetTabFolder", dir);
+                a.Click("buttonSaveToFile", f);
+            }
+            File.Delete(t);
+            using (var s = new Sfr())
+            {
+                s.Click("buttonLoadFile", f);
+                Assert.Equal(new[] { "Please enter required inflow information" }, s.Click("buttonGridStream"));
+                Assert.Equal("tabPageInFlow", s.C<TabControl>("tabControl1").SelectedTab.Name);
+            }
+        }
+
+        [Fact]
+        public void SettingsWhoseStreamShapefileIsGoneLoadNoStreamValues()
+        {
+            string dir = Out(), f = Path.Combine(dir, "cbc.txt");
+            using (var a = Sfr.Std(Path.Combine(dir, "g.shp"), rating: false, ps: false, points: false))
+            {
+                a.Set("checkBoxDoCellByCell", "1").Set("textBoxConductivityField", "0.7").Set("textBoxThicknessField", "1.2");
+                a.Click("buttonSaveToFile", f);
+            }
+            File.WriteAllText(f, File.ReadAllText(f).Replace(P("streams.shp"), Path.Combine(dir, "gone.shp")));
+            using (var s = new Sfr())
+            {
+                s.Click("buttonLoadFile", f);
+                foreach (string t in new[] { "textBoxStreamName", "textBoxRunnoffField", "textBoxConductivityField", "textBoxThicknessField" })
+                    Assert.Equal("", s[t].Text);
+            }
+        }
     }
 }
