@@ -183,10 +183,10 @@ namespace NewMakeSFRPackage_OWHM
                 {
                     if (s.Contains("="))
                     {
-                        elements = s.Split('=');
+                        elements = s.Split(new[] { '=' }, 2);
                         // elements[0] is the text before the first '=' and must match a case label
-                        // exactly. elements[1] runs only to the next '=', and it keeps any
-                        // trailing '\r' from the split.
+                        // exactly. elements[1] is the rest of the line, and it keeps any trailing
+                        // '\r' from the split.
                         switch (elements[0])
                         {
                             case "NSTRAIL":
@@ -209,7 +209,7 @@ namespace NewMakeSFRPackage_OWHM
                 {
                     if (s.Contains("="))
                     {
-                        elements = s.Split('=');
+                        elements = s.Split(new[] { '=' }, 2);
                         switch (elements[0])
                         {
                             case "Number of SP":
@@ -234,7 +234,7 @@ namespace NewMakeSFRPackage_OWHM
                 {
                     if (s.Contains("="))
                     {
-                        elements = s.Split('=');
+                        elements = s.Split(new[] { '=' }, 2);
                         switch (elements[0])
                         {
                             case "CONST Field":
@@ -251,8 +251,7 @@ namespace NewMakeSFRPackage_OWHM
                                 break;
                             case "OPTIONS":
                                 // "OPTIONS=" is 8 characters, so Substring(8) keeps the whole
-                                // value, including any '=' that elements[1] would cut off. Each
-                                // '|' stands for a line break, so "A|B" becomes "A\nB".
+                                // value. Each '|' stands for a line break, so "A|B" becomes "A\nB".
                                 string temp = s.Substring(8);
                                 textBoxOptions.Text = temp.Replace("|", "\n");
                                 break;

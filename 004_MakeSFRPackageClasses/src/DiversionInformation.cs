@@ -352,8 +352,8 @@ namespace MakeSFRPackageClasses
         }
 
         /// <summary>
-        /// Acts only when the full text contains the header. Each line is split on '=' and only the
-        /// text between the first and second '=' is kept, so "Diversion Table Name=a=b" stores "a".
+        /// Acts only when the full text contains the header. Each line is split on its first '=', so
+        /// "Diversion Table Name=a=b" stores "a=b".
         /// </summary>
         public void LoadSaveFile(string saveFileString, IEnumerable<string> saveFileStrings)
         {
@@ -364,7 +364,7 @@ namespace MakeSFRPackageClasses
                 {
                     if (fileString.Contains("="))
                     {
-                        var info = fileString.Split('=');
+                        var info = fileString.Split(new[] { '=' }, 2);
                         switch (info[0])
                         {
                             case "Diversion Shapefile Name":

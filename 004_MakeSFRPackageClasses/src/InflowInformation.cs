@@ -436,7 +436,7 @@ namespace MakeSFRPackageClasses
                 {
                     if (saveString.Contains("="))
                     {
-                        var items = saveString.Split('=');
+                        var items = saveString.Split(new[] { '=' }, 2);
                         var key = items[0];
                         switch (key)
                         {

@@ -758,9 +758,9 @@ namespace MakeSFRPackageClasses
                 {
                     if (exp.Contains("="))
                     {
-                        // A value that itself contains "=" keeps only the text up to that "=". A
-                        // line with "=" always yields at least two parts.
-                        wrksplt = exp.Split('=');
+                        // Only the first "=" separates, so a value may hold "=". A line with "="
+                        // always yields two parts.
+                        wrksplt = exp.Split(new[] { '=' }, 2);
 
                         switch (wrksplt[0])
                         {
