@@ -247,5 +247,20 @@ namespace Tests
                     Assert.Equal("", s[t].Text);
             }
         }
+
+        [Fact]
+        public void TabFolderCanBeChosenBeforeTheTable()
+        {
+            string dir = Out();
+            using (var s = new Sfr())
+            {
+                s.Click("buttonGetInflowShapefile", P("inflow.shp"));
+                s.Click("buttonGetDiversionShapefile", P("div.shp"));
+                s.Set("checkBoxUseTabFiles", "1").Set("checkBoxUseDivTabFiles", "1").Click("buttonGetTabFolder", dir);
+                s.Click("buttonGetDivTabFolder", dir);
+                Assert.Equal(dir, s.C<InflowInformation>("_inflow").InflowTabFolder);
+                Assert.Equal(dir, s.C<DiversionInformation>("_diversion").DiversionTabFolder);
+            }
+        }
     }
 }

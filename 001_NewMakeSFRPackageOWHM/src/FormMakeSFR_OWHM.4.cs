@@ -660,8 +660,8 @@ namespace NewMakeSFRPackage_OWHM
 
         private void buttonGetTabFolder_Click(object sender, EventArgs e)
         {
-            // The folder browser starts in the folder of the inflow table path currently shown.
-            folderBrowserDialog1.SelectedPath = Path.GetDirectoryName(textBoxInflowTableName.Text);
+            // The folder browser starts in the folder of the inflow table path currently shown, if any.
+            folderBrowserDialog1.SelectedPath = textBoxInflowTableName.Text == "" ? "" : Path.GetDirectoryName(textBoxInflowTableName.Text);
             if (folderBrowserDialog1.ShowDialog() == DialogResult.OK)
             {
                 textBoxTabFolder.Text = folderBrowserDialog1.SelectedPath;
@@ -722,7 +722,7 @@ namespace NewMakeSFRPackage_OWHM
 
         private void buttonGetDivTabFolder_Click(object sender, EventArgs e)
         {
-            folderBrowserDialog1.SelectedPath = Path.GetDirectoryName(textBoxDiversionTableName.Text);
+            folderBrowserDialog1.SelectedPath = textBoxDiversionTableName.Text == "" ? "" : Path.GetDirectoryName(textBoxDiversionTableName.Text);
             if (folderBrowserDialog1.ShowDialog() == DialogResult.OK)
             {
                 textBoxDivTabFolder.Text = folderBrowserDialog1.SelectedPath;
