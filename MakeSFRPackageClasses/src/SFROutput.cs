@@ -76,13 +76,13 @@ namespace MakeSFRPackageClasses
                     // Writes one line per point-source diversion row, giving its DivID and Seg.
                     queryFilter.WhereClause = "DivOID = -3";
                     ICursor cursor = _lut.Search(queryFilter, false);
-                    LUTFieldIndexes luTFieldIndexes = new LUTFieldIndexes(cursor);
+                    LUTFieldIndexes lutFields = new LUTFieldIndexes(cursor);
                     IRow row = cursor.NextRow();
                     while (row != null)
                     {
-                        string divOID = row.get_Value(luTFieldIndexes.DivId).ToString().Trim();
-                        string seg = row.get_Value(luTFieldIndexes.Seg).ToString().Trim();
-                        psTextWriter.WriteLine(divOID + "," + seg);
+                        string divId = row.get_Value(lutFields.DivId).ToString().Trim();
+                        string seg = row.get_Value(lutFields.Seg).ToString().Trim();
+                        psTextWriter.WriteLine(divId + "," + seg);
                         row = cursor.NextRow();
                     }
                     psTextWriter.Flush();
@@ -206,14 +206,14 @@ namespace MakeSFRPackageClasses
                 // tables are made.
                 _inflowInfo.InflowTableFieldlist = inflowIds;
                 _inflowInfo.NumberOfSp = numOfStresses;
-                string torstring = "TABFILES " + inflowIds.Count.ToString() + " " + numOfStresses.ToString();
+                string tabString = "TABFILES " + inflowIds.Count.ToString() + " " + numOfStresses.ToString();
                 if (AddDocumentation)
                 {
                     string documentation = "*** (Part 1b) TABFILES NUMTAB MAXVAL";
-                    torstring = string.Format("{0,-56} {1} ", torstring, documentation);
+                    tabString = string.Format("{0,-56} {1} ", tabString, documentation);
                 }
-                torstring += "\n";
-                otTxtStream.Write(torstring);
+                tabString += "\n";
+                otTxtStream.Write(tabString);
                 _inflowInfo.MakeFlowTables();
             }
             if (((_diversionInfo != null) && _diversionInfo.DiversionUseTab) &&
@@ -235,14 +235,14 @@ namespace MakeSFRPackageClasses
                 // diversion tables are made.
                 _diversionInfo.DiversionTableFieldlist = divIds;
                 _diversionInfo.NumberOfSp = numOfStresses;
-                string torstring = "TABFILES " + divIds.Count.ToString() + " " + numOfStresses.ToString();
+                string tabString = "TABFILES " + divIds.Count.ToString() + " " + numOfStresses.ToString();
                 if (AddDocumentation)
                 {
                     string documentation = "*** (Part 1b) TABFILES NUMTAB MAXVAL";
-                    torstring = string.Format("{0,-56} {1} ", torstring, documentation);
+                    tabString = string.Format("{0,-56} {1} ", tabString, documentation);
                 }
-                torstring += "\n";
-                otTxtStream.Write(torstring);
+                tabString += "\n";
+                otTxtStream.Write(tabString);
                 _diversionInfo.MakeDiversionTables();
             }
             if (((_inflowInfo != null) && (_diversionInfo != null)) && _inflowInfo.InflowUseTab &&
@@ -276,15 +276,15 @@ namespace MakeSFRPackageClasses
                 }
                 _diversionInfo.DiversionTableFieldlist = divIds;
                 _diversionInfo.NumberOfSp = numOfStresses;
-                int inadd = inflowIds.Count + divIds.Count;
-                string torstring = "TABFILES " + inadd.ToString() + " " + numOfStresses.ToString();
+                int numTab = inflowIds.Count + divIds.Count;
+                string tabString = "TABFILES " + numTab.ToString() + " " + numOfStresses.ToString();
                 if (AddDocumentation)
                 {
                     string documentation = "*** (Part 1b) TABFILES NUMTAB MAXVAL";
-                    torstring = string.Format("{0,-56} {1} ", torstring, documentation);
+                    tabString = string.Format("{0,-56} {1} ", tabString, documentation);
                 }
-                torstring += "\n";
-                otTxtStream.Write(torstring);
+                tabString += "\n";
+                otTxtStream.Write(tabString);
                 _inflowInfo.MakeFlowTables();
                 _diversionInfo.MakeDiversionTables();
             }
