@@ -200,7 +200,7 @@ namespace MakeSFRPackageClasses
                 return;
             }
 
-            var seg2FarmDict = new Dictionary<int, int>();
+            var farm2SegDict = new Dictionary<int, int>();
             var qf = new QueryFilterClass();
             qf.WhereClause = "FarmID > -1";
             var qcur = _lut.Search(qf, false);
@@ -215,13 +215,13 @@ namespace MakeSFRPackageClasses
                 var segid = Convert.ToInt32(row.Value[row.Fields.FindField("Seg")]);
                 // Keys are farm ids and values are the highest Seg seen for that farm. Farm 2 on
                 // segments 7 and 12 is written as "2,0,0,12,3".
-                if (seg2FarmDict.ContainsKey(farmid))
+                if (farm2SegDict.ContainsKey(farmid))
                 {
-                    if (seg2FarmDict[farmid] < segid)
-                        seg2FarmDict[farmid] = segid;
+                    if (farm2SegDict[farmid] < segid)
+                        farm2SegDict[farmid] = segid;
                 }
                 else
-                    seg2FarmDict.Add(farmid, segid);
+                    farm2SegDict.Add(farmid, segid);
 
                 row = qcur.NextRow();
             }
@@ -231,8 +231,8 @@ namespace MakeSFRPackageClasses
             // with no LUT row get zeros.
             for (var i = 1; i < maxFarmCount + 1; i++)
             {
-                if (seg2FarmDict.ContainsKey(i))
-                    stream.WriteLine(i + ",0,0," + seg2FarmDict[i] + ",3");
+                if (farm2SegDict.ContainsKey(i))
+                    stream.WriteLine(i + ",0,0," + farm2SegDict[i] + ",3");
                 else
                     stream.WriteLine(i + ",0,0,0,0");
             }
@@ -411,24 +411,24 @@ namespace MakeSFRPackageClasses
             int j =0;
             while (row != null)
             {
-                var id1 = row.Value[fields.InFlowId].ToString().Trim();
-                var id2 = row.Value[fields.DivId].ToString().Trim();
+                var inflowId = row.Value[fields.InFlowId].ToString().Trim();
+                var divId = row.Value[fields.DivId].ToString().Trim();
 
                 // A row carrying both an inflow and a diversion ID adds two tables under the same
                 // segment number and counts twice in j.
-                if (_inflowInfo != null && _inflowInfo.InflowUseTab && !string.IsNullOrEmpty(id1))
+                if (_inflowInfo != null && _inflowInfo.InflowUseTab && !string.IsNullOrEmpty(inflowId))
                 {
                     var seg = row.Value[fields.Seg].ToString();
-                    var tabFilelineString = string.Format("{0,-5} EXTERNAL {1,-5}", seg,_inflowInfo.GetIUnit(id1));
+                    var tabFilelineString = string.Format("{0,-5} EXTERNAL {1,-5}", seg,_inflowInfo.GetIUnit(inflowId));
                     // The segment number serves as both ISEG and table name, with a scale factor
                     // of 1.0. Segment 12 gives "12    12       1.0".
                     var factorfileLineString = string.Format("{0,-5} {0,-8} 1.0", seg);
                     if (AddDocumentation)
                     {
-                        var doc1 = " (Part 1bb-2) TABNAM TABLOCATION IUNIT (" + id1 + ")";
-                        tabFilelineString = string.Format("{0,-60} ***{1} ", tabFilelineString, doc1);
-                        doc1 = " (Part 1bb-4) ISEG TABNAM TSFAC (" + id1 + ")";
-                        factorfileLineString = string.Format("{0,-60} ***{1} ", factorfileLineString, doc1);
+                        var doc = " (Part 1bb-2) TABNAM TABLOCATION IUNIT (" + inflowId + ")";
+                        tabFilelineString = string.Format("{0,-60} ***{1} ", tabFilelineString, doc);
+                        doc = " (Part 1bb-4) ISEG TABNAM TSFAC (" + inflowId + ")";
+                        factorfileLineString = string.Format("{0,-60} ***{1} ", factorfileLineString, doc);
 
                     }
                     j++;
@@ -437,18 +437,18 @@ namespace MakeSFRPackageClasses
                 }
 
                 // Point-source rows (DivOID "-3") take their flow from the point-source table in Part 6.
-                if (_diversionInfo != null && _diversionInfo.DiversionUseTab && !string.IsNullOrEmpty(id2) &&
+                if (_diversionInfo != null && _diversionInfo.DiversionUseTab && !string.IsNullOrEmpty(divId) &&
                     !row.Value[fields.DivOID].ToString().Trim().StartsWith("-3"))
                 {
                     var seg = row.Value[fields.Seg].ToString();
-                    var tabFilelineString = string.Format("{0,-5} EXTERNAL {1,-5}", seg, _diversionInfo.GetDUnit(id2));
+                    var tabFilelineString = string.Format("{0,-5} EXTERNAL {1,-5}", seg, _diversionInfo.GetDUnit(divId));
                     var factorfileLineString = string.Format("{0,-5} {0,-8} 1.0", seg);
                     if (AddDocumentation)
                     {
-                        var doc1 = " (Part 1bb-2) TABNAM, TABLOCATION, IUNIT (" + id2 + ")";
-                        tabFilelineString = string.Format("{0,-60} ***{1} ", tabFilelineString, doc1);
-                        doc1 = " (Part 1bb-4) ISEG TABNAM TSFAC (" + id2 + ")";
-                        factorfileLineString = string.Format("{0,-60} ***{1} ", factorfileLineString, doc1);
+                        var doc = " (Part 1bb-2) TABNAM, TABLOCATION, IUNIT (" + divId + ")";
+                        tabFilelineString = string.Format("{0,-60} ***{1} ", tabFilelineString, doc);
+                        doc = " (Part 1bb-4) ISEG TABNAM TSFAC (" + divId + ")";
+                        factorfileLineString = string.Format("{0,-60} ***{1} ", factorfileLineString, doc);
                     }
                     j++;
                     otTxtStream.Write(tabFilelineString + "\n");
@@ -474,41 +474,41 @@ namespace MakeSFRPackageClasses
         private void makePart1c(double minLen, string CONSTValue, string DLEAKValue, string ISTCB1Value, string ISTCB2Value, bool AddDocumentation, ref TextWriter otTxtStream)
         {
             //Determine NSTRM: the reach lines that Data Set 2 writes
-            var qf1 = new QueryFilterClass();
-            qf1.WhereClause = _streamInfo.DoCellByCell ? "StrLength <> 1" : "StrLength <> 1 AND StrLength > " + minLen.ToString(CultureInfo.InvariantCulture);
+            var otherLengthFilter = new QueryFilterClass();
+            otherLengthFilter.WhereClause = _streamInfo.DoCellByCell ? "StrLength <> 1" : "StrLength <> 1 AND StrLength > " + minLen.ToString(CultureInfo.InvariantCulture);
 
-            var nSegments = _griddedStreamFc.FeatureCount(qf1);
+            var nReaches = _griddedStreamFc.FeatureCount(otherLengthFilter);
 
-            var qf2 = new QueryFilterClass();
-            qf2.WhereClause = _streamInfo.DoCellByCell ? "StrLength = 1" : "StrLength = 1 AND Reach = 1";
+            var lengthOneFilter = new QueryFilterClass();
+            lengthOneFilter.WhereClause = _streamInfo.DoCellByCell ? "StrLength = 1" : "StrLength = 1 AND Reach = 1";
 
             // Each gridded feature whose StrLength is exactly 1 is written as three reaches in
             // Data Set 2, so it counts three times here. Without cell-by-cell, makeStreamReach
             // writes a length-1 feature only as reach 1 with no override fields, and any other
             // feature only when it is longer than minLen. With 40 features of other lengths and 5
             // of length 1, NSTRM is 40 + 15 = 55, or -55 when DoCellByCell is set.
-            var nNonSegments = _streamInfo.OverRideFields && !_streamInfo.DoCellByCell ? 0 : _griddedStreamFc.FeatureCount(qf2) * 3;   // 1-meter lengths report as three reaches
+            var nLengthOneReaches = _streamInfo.OverRideFields && !_streamInfo.DoCellByCell ? 0 : _griddedStreamFc.FeatureCount(lengthOneFilter) * 3;   // 1-meter lengths report as three reaches
 
-            nSegments += nNonSegments;
+            nReaches += nLengthOneReaches;
 
             // The negative NSTRM and the trailing ISFROPT value of 1 go with the cell-by-cell
             // writers chosen in MakeSFR_OWHMFile. Both switch on DoCellByCell, so they stay in
             // step only while they read the same flag.
             if (_streamInfo.DoCellByCell)
-                nSegments *= -1;
+                nReaches *= -1;
 
-            var stringBuilder = nSegments + ", ";
+            var line = nReaches + ", ";
 
             // NSS is the number of distinct Seg values over all gridded features.
             var uniqueSegmentCount = getUniqueCount(_griddedStreamFc, "Seg");
 
-            stringBuilder = _streamInfo.DoCellByCell
-                ? $"{nSegments} {uniqueSegmentCount} 0 0 {CONSTValue} {DLEAKValue} {ISTCB1Value} {ISTCB2Value} 1"
-                : $"{nSegments} {uniqueSegmentCount} 0 0 {CONSTValue} {DLEAKValue} {ISTCB1Value} {ISTCB2Value}";
+            line = _streamInfo.DoCellByCell
+                ? $"{nReaches} {uniqueSegmentCount} 0 0 {CONSTValue} {DLEAKValue} {ISTCB1Value} {ISTCB2Value} 1"
+                : $"{nReaches} {uniqueSegmentCount} 0 0 {CONSTValue} {DLEAKValue} {ISTCB1Value} {ISTCB2Value}";
 
             if (AddDocumentation)
-                stringBuilder = _streamInfo.DoCellByCell ? $"{stringBuilder,-60} {"*** (Part 1c) NSTRM, NSS, NSFRPAR, NPARSEG, CONST, DLEAK, ISTCB1, ISTCB2, ISFROPT"}" : $"{stringBuilder,-60} {"*** (Part 1c) NSTRM, NSS, NSFRPAR, NPARSEG, CONST, DLEAK, ISTCB1, ISTCB2"}";
-            otTxtStream.Write(stringBuilder + "\n");
+                line = _streamInfo.DoCellByCell ? $"{line,-60} {"*** (Part 1c) NSTRM, NSS, NSFRPAR, NPARSEG, CONST, DLEAK, ISTCB1, ISTCB2, ISFROPT"}" : $"{line,-60} {"*** (Part 1c) NSTRM, NSS, NSFRPAR, NPARSEG, CONST, DLEAK, ISTCB1, ISTCB2"}";
+            otTxtStream.Write(line + "\n");
         }
 
         private void makeUZHeader(string CONSTValue, string DLEAKValue, string ISTCB1Value, string ISTCB2Value,
@@ -537,38 +537,38 @@ namespace MakeSFRPackageClasses
             otTxtStream.Write(comments);
 
             // write Data Set 1a
-            var stringBuilder = "REACHINPUT";
+            var line = "REACHINPUT";
             if (AddDocumentation)
-                stringBuilder = $"{stringBuilder,-80} {"*** (Part 1a) REACHINPUT"} ";
-            stringBuilder += "\n";
-            otTxtStream.Write(stringBuilder);
+                line = $"{line,-80} {"*** (Part 1a) REACHINPUT"} ";
+            line += "\n";
+            otTxtStream.Write(line);
 
             // Data Set 1c
 
             //determine number of reaches: makeUZStreamReach writes one line for each feature
             var nReaches = _griddedStreamFc.FeatureCount(null);
 
-            stringBuilder = nReaches + ", ";
+            line = nReaches + ", ";
 
             var uniqueSegmentCount = getUniqueCount(_griddedStreamFc, "Seg");
 
-            stringBuilder += uniqueSegmentCount + ", ";
-            stringBuilder += "0, 0";
-            stringBuilder += ", ";
-            stringBuilder += CONSTValue + ", ";
-            stringBuilder += DLEAKValue + ", ";
-            stringBuilder += ISTCB1Value + ", ";
-            stringBuilder += ISTCB2Value + ", ";
-            stringBuilder += ISFROPT + ", ";
-            stringBuilder += NSTRAIL + ", ";
-            stringBuilder += ISUZN + ", ";
-            stringBuilder += NSFRSETS + ", ";
-            stringBuilder += IRTFLG;
+            line += uniqueSegmentCount + ", ";
+            line += "0, 0";
+            line += ", ";
+            line += CONSTValue + ", ";
+            line += DLEAKValue + ", ";
+            line += ISTCB1Value + ", ";
+            line += ISTCB2Value + ", ";
+            line += ISFROPT + ", ";
+            line += NSTRAIL + ", ";
+            line += ISUZN + ", ";
+            line += NSFRSETS + ", ";
+            line += IRTFLG;
 
             if (AddDocumentation)
-                stringBuilder = $"{stringBuilder,-80} {"*** (Part 1c) NSTRM, NSS, NSFRPAR, NPARSEG, CONST, DLEAK, ISTCB1, ISTCB2, ISFROPT, NSTRAIL, ISUZN, NSFRSETS, IRTFLG"} ";
-            stringBuilder += "\n";
-            otTxtStream.Write(stringBuilder);
+                line = $"{line,-80} {"*** (Part 1c) NSTRM, NSS, NSFRPAR, NPARSEG, CONST, DLEAK, ISTCB1, ISTCB2, ISFROPT, NSTRAIL, ISUZN, NSFRSETS, IRTFLG"} ";
+            line += "\n";
+            otTxtStream.Write(line);
         }
 
         // Data Set 2
@@ -670,7 +670,7 @@ namespace MakeSFRPackageClasses
         {
             // Any '3' character in ISFROPT adds the UHC column to both the data and the
             // documentation list.
-            var useThi = ISFROPT.Trim().ToCharArray().Contains('3');
+            var useUhc = ISFROPT.Trim().ToCharArray().Contains('3');
             var table = _griddedStreamFc as ITable;
             var sort = new TableSortClass();
             sort.Fields = "Seg, Reach";
@@ -723,13 +723,13 @@ namespace MakeSFRPackageClasses
                 segAndReach = segAndReach + row.Value[row.Fields.FindField("THTS")] + ", ";
                 segAndReach = segAndReach + row.Value[row.Fields.FindField("THTI")] + ", ";
                 segAndReach = segAndReach + row.Value[row.Fields.FindField("EPS")];
-                if (useThi) segAndReach = segAndReach + ", " + row.Value[row.Fields.FindField("UHC")];
+                if (useUhc) segAndReach = segAndReach + ", " + row.Value[row.Fields.FindField("UHC")];
 
                     var line = location + reach + ", " + segAndReach;
                     if (AddDocumentation)
                     {
                         var com = "*** (Part 2) KRCH, IRCH, JRCH, ISEG, IREACH, RCHLEN, STRTOP, SLOPE, STRTHICK, STRHC1, THTS, THTI, EPS";
-                        if (useThi) com = com + ", UHC";
+                        if (useUhc) com = com + ", UHC";
                         line = $"{line,-80} {com} ";
                     }
                     sb.AppendLine(line);
@@ -833,7 +833,7 @@ namespace MakeSFRPackageClasses
                     rv = _ratingTableInfo.GetRatingValues(rateId, AddDocumentation, false, out nstrpts);
                 }
 
-                var eG = "";
+                var geomValues = "";
 
                 // The geometry text is fetched only for the first stress period. ICALC 2 segments
                 // therefore carry their cross-section data only there, and later periods write
@@ -841,7 +841,7 @@ namespace MakeSFRPackageClasses
                 if (_streamInfo.HasGeometryTable && _geomTableInfo != null && stressNumber == 0)
                 {
                     var id = row.Value[fields.GeomID].ToString();
-                    eG = _geomTableInfo.GetGeometryValues(id, AddDocumentation, false);
+                    geomValues = _geomTableInfo.GetGeometryValues(id, AddDocumentation, false);
                 }
 
                 var iCalc = row.Value[fields.ICalc].ToString();
@@ -974,9 +974,9 @@ namespace MakeSFRPackageClasses
                                 line = $"{line,-60} ***{doc} ";
                             }
                             stringBuilder.AppendLine(line);
-                            // eG is empty outside the first stress period, so nothing follows the
-                            // 6a line then.
-                            stringBuilder.Append(eG);
+                            // geomValues is empty outside the first stress period, so nothing
+                            // follows the 6a line then.
+                            stringBuilder.Append(geomValues);
                             break;
                         }
                     case "4":
@@ -1210,11 +1210,11 @@ namespace MakeSFRPackageClasses
                 var inflowDebug = "";
                 if (_inflowInfo != null)
                 {
-                    var id1 = row.Value[fields.InFlowId].ToString().Trim();
-                    if (!string.IsNullOrEmpty(id1))
+                    var inflowId = row.Value[fields.InFlowId].ToString().Trim();
+                    if (!string.IsNullOrEmpty(inflowId))
                     {
-                        inflow = _inflowInfo.GetInflowValue(stressNumber, id1);
-                        inflowDebug = " INFLOW " + id1;
+                        inflow = _inflowInfo.GetInflowValue(stressNumber, inflowId);
+                        inflowDebug = " INFLOW " + inflowId;
                     }
                 }
 
