@@ -130,7 +130,7 @@ namespace MakeSFRPackageClasses
                 wsEdit.StartEditing(false);
 
                 IPoint cPoint = new PointClass();
-                double distance = 0.0, distancep = 0.0;
+                double distanceFromCurve = 0.0, distanceAlongCurve = 0.0;
                 Boolean right = false;
                 IFeatureClass cellsFeatureClass = _modelInfo.GetCopyFeatureClass();
                 IFeatureClass streamFeatureClass = _streamInfo.GetCopyFeatureClass();
@@ -208,20 +208,20 @@ namespace MakeSFRPackageClasses
 
 
                         //get distance along the stream for the middle of the cell piece
-                        IPoint p1 = new PointClass();
+                        IPoint midPoint = new PointClass();
                         // With asRatio set to true, 0.5 takes the point halfway along this piece.
-                        intersectGeom.QueryPoint(esriSegmentExtension.esriNoExtension, 0.5, true, p1);
+                        intersectGeom.QueryPoint(esriSegmentExtension.esriNoExtension, 0.5, true, midPoint);
                         int streamID = (int)intersectFeature.get_Value(dicInputFieldIndex["streamID"]);
-                        (streamFeatureClass.GetFeature(streamID).ShapeCopy as IPolyline).QueryPointAndDistance(esriSegmentExtension.esriNoExtension, p1, false, cPoint, ref distancep, ref distance, ref right);
+                        (streamFeatureClass.GetFeature(streamID).ShapeCopy as IPolyline).QueryPointAndDistance(esriSegmentExtension.esriNoExtension, midPoint, false, cPoint, ref distanceAlongCurve, ref distanceFromCurve, ref right);
                         if (!allCells.ContainsKey(streamID))
                         {
                             allCells[streamID] = new Dictionary<double, NewCellLoc>();
                         }
                         // Two pieces with the same midpoint distance on one stream would collide
                         // on this key, so the first one read is kept and the rest are dropped.
-                        if (!allCells[streamID].ContainsKey(distancep)) // Skip duplicates
+                        if (!allCells[streamID].ContainsKey(distanceAlongCurve)) // Skip duplicates
                         {
-                            allCells[streamID][distancep] = newCellLoc;
+                            allCells[streamID][distanceAlongCurve] = newCellLoc;
                         }
                     } // end minLenInCell
                 } 
@@ -1100,10 +1100,10 @@ namespace MakeSFRPackageClasses
 
                         // Get lake max values, since they may be different
                         Dictionary<int, int> lakesMaxIn = null;
-                        Dictionary<int, int> lakesMaxIn2 = null;
+                        Dictionary<int, int> lakesMaxOut = null;
                         if (_lakeInfo != null)
                         {
-                            lakesMaxIn2 = new Dictionary<int, int>();
+                            lakesMaxOut = new Dictionary<int, int>();
                             lakesMaxIn = new Dictionary<int, int>();
                         }
 
@@ -1183,7 +1183,7 @@ namespace MakeSFRPackageClasses
                                         {
                                             outflowVal *= -1;// make it a negative so it is not used as segment number
                                         }
-                                        lakesMaxIn2[stream.OID] = outflowVal;
+                                        lakesMaxOut[stream.OID] = outflowVal;
                                     }
                                 }
                             }
@@ -1261,9 +1261,9 @@ namespace MakeSFRPackageClasses
                             {
                                 // Lake links are applied after the stream links, so a negative
                                 // lake value replaces the IUPSEG or OutSeg set above.
-                                if (lakesMaxIn2.ContainsKey(streamOID) && lakesMaxIn2[streamOID] < 0) // negative overrides segment numbers, positive uses segment numbers
+                                if (lakesMaxOut.ContainsKey(streamOID) && lakesMaxOut[streamOID] < 0) // negative overrides segment numbers, positive uses segment numbers
                                 {
-                                    newRow.set_Value(newRow.Fields.FindField("IUPSEG"), lakesMaxIn2[streamOID]);
+                                    newRow.set_Value(newRow.Fields.FindField("IUPSEG"), lakesMaxOut[streamOID]);
                                 }
                                 if (lakesMaxIn.ContainsKey(streamOID) && lakesMaxIn[streamOID] < 0) // negative overrides segment numbers, positive uses segment numbers
                                 {
@@ -1708,9 +1708,8 @@ namespace MakeSFRPackageClasses
                 // double.MinValue marks a point outside the grid.
                 double result = double.MinValue;
 
-                IGeometry searchArea = findPoint;
                 ISpatialFilter feaFilter = new SpatialFilterClass();
-                feaFilter.Geometry = searchArea;
+                feaFilter.Geometry = findPoint;
                 feaFilter.SpatialRel = esriSpatialRelEnum.esriSpatialRelIntersects;
                 IFeatureCursor foundFeatureCursor = gridFC.Search(feaFilter, false);
                 // A point on a shared cell edge intersects several cells, and the first one
