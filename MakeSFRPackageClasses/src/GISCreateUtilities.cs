@@ -53,16 +53,16 @@ namespace MakeSFRPackageClasses
             IGeometryDefEdit geomDef = new GeometryDefClass();
 
             // Assign geometry type and spatial reference to the geometry definition
-            geomDef.GeometryType = geometryType;
-            geomDef.SpatialReference = spatialReference;
+            geomDef.GeometryType_2 = geometryType;
+            geomDef.SpatialReference_2 = spatialReference;
 
             fieldEdit = new FieldClass();
-            fieldEdit.Name = "SHAPE";
-            fieldEdit.AliasName = "SHAPE";
-            fieldEdit.Type = esriFieldType.esriFieldTypeGeometry;
+            fieldEdit.Name_2 = "SHAPE";
+            fieldEdit.AliasName_2 = "SHAPE";
+            fieldEdit.Type_2 = esriFieldType.esriFieldTypeGeometry;
             // This is the class's only field, and its name must match the shape field name passed
             // to CreateFeatureClass below.
-            fieldEdit.GeometryDef = geomDef;
+            fieldEdit.GeometryDef_2 = geomDef;
 
             // Add field to fields collection
             fieldsEdit.AddField(fieldEdit);
@@ -831,8 +831,8 @@ namespace MakeSFRPackageClasses
             // Only name and type are set; length and other properties keep FieldClass defaults.
             // Text fields needing a length go through AddStringField.
             IField field = new FieldClass();
-            (field as IFieldEdit2).Name = FieldName;
-            (field as IFieldEdit2).Type = FieldType;
+            (field as IFieldEdit2).Name_2 = FieldName;
+            (field as IFieldEdit2).Type_2 = FieldType;
             FieldsEdit.AddField(field);
         }
 
@@ -850,9 +850,9 @@ namespace MakeSFRPackageClasses
         public static void AddStringField(ref IFieldsEdit FieldsEdit, string FieldName, int Length)
         {
             IField field = new FieldClass();
-            (field as IFieldEdit2).Name = FieldName;
-            (field as IFieldEdit2).Type = esriFieldType.esriFieldTypeString;
-            (field as IFieldEdit2).Length = Length;
+            (field as IFieldEdit2).Name_2 = FieldName;
+            (field as IFieldEdit2).Type_2 = esriFieldType.esriFieldTypeString;
+            (field as IFieldEdit2).Length_2 = Length;
             FieldsEdit.AddField(field);
         }
 
@@ -885,14 +885,14 @@ namespace MakeSFRPackageClasses
         public static void AddGeometryField(ref IFieldsEdit FieldsEdit, esriGeometryType GeometryType, ISpatialReference SpatialReference)
         {
             IGeometryDef GeometryDef = new GeometryDefClass();
-            (GeometryDef as IGeometryDefEdit).GeometryType = GeometryType;
-            (GeometryDef as IGeometryDefEdit).SpatialReference = SpatialReference;
+            (GeometryDef as IGeometryDefEdit).GeometryType_2 = GeometryType;
+            (GeometryDef as IGeometryDefEdit).SpatialReference_2 = SpatialReference;
 
             // The geometry field is always named "SHAPE", whatever geometry type is given.
             IField field = new FieldClass();
-            (field as IFieldEdit2).Name = "SHAPE";
-            (field as IFieldEdit2).Type = esriFieldType.esriFieldTypeGeometry;
-            (field as IFieldEdit2).GeometryDef = GeometryDef;
+            (field as IFieldEdit2).Name_2 = "SHAPE";
+            (field as IFieldEdit2).Type_2 = esriFieldType.esriFieldTypeGeometry;
+            (field as IFieldEdit2).GeometryDef_2 = GeometryDef;
             FieldsEdit.AddField(field);
         }
 
@@ -910,7 +910,7 @@ namespace MakeSFRPackageClasses
             IFields editableFields = new FieldsClass();
             IFieldsEdit fieldsEdit = (IFieldsEdit)editableFields;
             // The collection is sized to one slot before set_Field(0) writes into it.
-            fieldsEdit.FieldCount = 1;
+            fieldsEdit.FieldCount_2 = 1;
 
             int fieldIndex = Table.FindField(FieldName);
 
@@ -927,10 +927,10 @@ namespace MakeSFRPackageClasses
             fieldsEdit.set_Field(0, FieldToIndex);
 
             IIndex newIndex = new IndexClass();
-            (newIndex as IIndexEdit).Fields = editableFields;
-            (newIndex as IIndexEdit).Name = IndexName;
-            (newIndex as IIndexEdit).IsAscending = IsAscending;
-            (newIndex as IIndexEdit).IsUnique = IsUnique;
+            (newIndex as IIndexEdit).Fields_2 = editableFields;
+            (newIndex as IIndexEdit).Name_2 = IndexName;
+            (newIndex as IIndexEdit).IsAscending_2 = IsAscending;
+            (newIndex as IIndexEdit).IsUnique_2 = IsUnique;
             
             // Exceptions from Table.AddIndex are not caught here and reach the caller.
             Table.AddIndex(newIndex);

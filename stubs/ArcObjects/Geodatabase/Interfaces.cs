@@ -32,13 +32,11 @@ namespace ESRI.ArcGIS.Geodatabase
     }
     public interface IFieldEdit : IField
     {
-        new string Name { get; set; }
-        new string AliasName { get; set; }
-        new esriFieldType Type { get; set; }
-        new int Length { get; set; }
-        new IGeometryDef GeometryDef { get; set; }
         string Name_2 { set; }
+        string AliasName_2 { set; }
         esriFieldType Type_2 { set; }
+        int Length_2 { set; }
+        IGeometryDef GeometryDef_2 { set; }
     }
     public interface IFieldEdit2 : IFieldEdit { }
     public interface IFields
@@ -49,7 +47,7 @@ namespace ESRI.ArcGIS.Geodatabase
     }
     public interface IFieldsEdit : IFields
     {
-        new int FieldCount { get; set; }
+        int FieldCount_2 { set; }
         void AddField(IField field);
         void set_Field(int index, IField field);
     }
@@ -60,26 +58,26 @@ namespace ESRI.ArcGIS.Geodatabase
     }
     public interface IGeometryDefEdit : IGeometryDef
     {
-        new esriGeometryType GeometryType { get; set; }
-        new ISpatialReference SpatialReference { get; set; }
+        esriGeometryType GeometryType_2 { set; }
+        ISpatialReference SpatialReference_2 { set; }
     }
     public interface IObjectClassDescription { IFields RequiredFields { get; } }
 
     public interface IIndex { }
     public interface IIndexEdit : IIndex
     {
-        IFields Fields { set; }
-        string Name { set; }
-        bool IsAscending { set; }
-        bool IsUnique { set; }
+        IFields Fields_2 { set; }
+        string Name_2 { set; }
+        bool IsAscending_2 { set; }
+        bool IsUnique_2 { set; }
     }
     public interface IEnumIndex { IIndex Next(); }
     public class IndexClass : IIndexEdit
     {
-        public IFields Fields { set => throw StandIn.NotHeld(); }
-        public string Name { set => throw StandIn.NotHeld(); }
-        public bool IsAscending { set => throw StandIn.NotHeld(); }
-        public bool IsUnique { set => throw StandIn.NotHeld(); }
+        public IFields Fields_2 { set => throw StandIn.NotHeld(); }
+        public string Name_2 { set => throw StandIn.NotHeld(); }
+        public bool IsAscending_2 { set => throw StandIn.NotHeld(); }
+        public bool IsUnique_2 { set => throw StandIn.NotHeld(); }
     }
     public interface IIndexes
     {
