@@ -205,40 +205,40 @@ namespace MakeSFRPackageClasses
         /// </summary>
         public static IWorkspace GetWorkSpace(string WSPath)
         {
-            IWorkspace inWSPath = null;
+            IWorkspace inWorkspace = null;
             IWorkspaceFactory inFact = new AccessWorkspaceFactoryClass();
 
             if (inFact.IsWorkspace(WSPath))
-                inWSPath = inFact.OpenFromFile(WSPath, 0);
+                inWorkspace = inFact.OpenFromFile(WSPath, 0);
             else
             {
                 inFact = null;
                 inFact = new FileGDBWorkspaceFactoryClass();
                 if (inFact.IsWorkspace(WSPath))
-                    inWSPath = inFact.OpenFromFile(WSPath, 0);
+                    inWorkspace = inFact.OpenFromFile(WSPath, 0);
                 else
                 {
                     inFact = null;
                     inFact = new ShapefileWorkspaceFactoryClass();
                     if (inFact.IsWorkspace(WSPath))
-                        inWSPath = inFact.OpenFromFile(WSPath, 0);
+                        inWorkspace = inFact.OpenFromFile(WSPath, 0);
                     else
                     {
                         inFact = null;
                         inFact = new ArcInfoWorkspaceFactoryClass();
                         if (inFact.IsWorkspace(WSPath))
-                            inWSPath = inFact.OpenFromFile(WSPath, 0);
+                            inWorkspace = inFact.OpenFromFile(WSPath, 0);
                         else
                         {
                             inFact = null;
                             inFact = new TextFileWorkspaceFactoryClass();
                             if (inFact.IsWorkspace(WSPath))
-                                inWSPath = inFact.OpenFromFile(WSPath, 0);
+                                inWorkspace = inFact.OpenFromFile(WSPath, 0);
                         }
                     }
                 }
             }
-            return inWSPath;
+            return inWorkspace;
         }
 
         /// <summary>
@@ -557,11 +557,11 @@ namespace MakeSFRPackageClasses
         public static ITable GetTable(string WSPath, string InTableName)
         {
             // Define a workspace unit.
-            IWorkspace inWSPath = GetWorkSpace(WSPath);
+            IWorkspace inWorkspace = GetWorkSpace(WSPath);
 
-            if (inWSPath != null)
+            if (inWorkspace != null)
             {
-                IFeatureWorkspace inFWS = inWSPath as IFeatureWorkspace;
+                IFeatureWorkspace inFWS = inWorkspace as IFeatureWorkspace;
 
                 if (inFWS != null)
                 {
@@ -578,18 +578,18 @@ namespace MakeSFRPackageClasses
                 {
                     IEnumDataset inTableCol;
 
-                    inTableCol = inWSPath.get_Datasets(esriDatasetType.esriDTTable);
+                    inTableCol = inWorkspace.get_Datasets(esriDatasetType.esriDTTable);
 
-                    IDataset inTableWS = inTableCol.Next();
+                    IDataset inTableDataset = inTableCol.Next();
 
-                    while (inTableWS != null)
+                    while (inTableDataset != null)
                     {
-                        if (inTableWS.Name.ToUpper() == InTableName.ToUpper())
+                        if (inTableDataset.Name.ToUpper() == InTableName.ToUpper())
                         {
-                            return inTableWS as ITable;
+                            return inTableDataset as ITable;
                         }
                         else
-                            inTableWS = inTableCol.Next();
+                            inTableDataset = inTableCol.Next();
                     }
                 }
             }
@@ -662,19 +662,19 @@ namespace MakeSFRPackageClasses
         {
             
             IStandaloneTableCollection tblCol = pMap as IStandaloneTableCollection;
-            IStandaloneTable inFCLayer;
-            ITable outFCLayer = null;
+            IStandaloneTable inTable;
+            ITable outTable = null;
 
            for (int i = 0; i < tblCol.StandaloneTableCount; i++)
            {
-               inFCLayer = tblCol.get_StandaloneTable(i);
-               if (inFCLayer.Name == tableName)
+               inTable = tblCol.get_StandaloneTable(i);
+               if (inTable.Name == tableName)
                {
-                   outFCLayer = (ITable)inFCLayer;
-                   return outFCLayer;
+                   outTable = (ITable)inTable;
+                   return outTable;
                }
            }
-           return outFCLayer;
+           return outTable;
         }
                 
         /// <summary>
@@ -1011,7 +1011,7 @@ namespace MakeSFRPackageClasses
                 dataStatistics.Field = fieldName;
                 dataStatistics.Cursor = (ICursor)fCursor;
 
-                System.Collections.IEnumerator enumerator = (System.Collections.IEnumerator)dataStatistics.UniqueValues;
+                System.Collections.IEnumerator enumerator = dataStatistics.UniqueValues;
 
                 if (dataStatistics.UniqueValueCount > 0)
                 {
@@ -1053,7 +1053,7 @@ namespace MakeSFRPackageClasses
                 dataStatistics.Field = fieldName;
                 dataStatistics.Cursor = cursor;
 
-                System.Collections.IEnumerator enumerator = (System.Collections.IEnumerator)dataStatistics.UniqueValues;
+                System.Collections.IEnumerator enumerator = dataStatistics.UniqueValues;
 
                 if (dataStatistics.UniqueValueCount > 0)
                 {
@@ -1092,7 +1092,7 @@ namespace MakeSFRPackageClasses
                 dataStatistics.Field = fieldName;
                 dataStatistics.Cursor = cursor;
 
-                System.Collections.IEnumerator enumerator = (System.Collections.IEnumerator)dataStatistics.UniqueValues;
+                System.Collections.IEnumerator enumerator = dataStatistics.UniqueValues;
 
                 if (dataStatistics.UniqueValueCount > 0)
                 {
@@ -1113,8 +1113,7 @@ namespace MakeSFRPackageClasses
 
         public static int PopulateUniqueValsList(object listItems, IFeatureLayer InFeatueLayer, string fieldName)
         {
-            IFeatureClass inFeatureClass = InFeatueLayer.FeatureClass;
-            return PopulateUniqueValsList(listItems, inFeatureClass, fieldName);
+            return PopulateUniqueValsList(listItems, InFeatueLayer.FeatureClass, fieldName);
         }
               
         
@@ -1125,9 +1124,7 @@ namespace MakeSFRPackageClasses
 
         public static void PopulateDbFeatureClassList(object listItems, string WSPath, Boolean showDataSetFCToo, params esriGeometryType[] geometryType)
         {
-            IWorkspace inWSPath = GetWorkSpace(WSPath);
-            
-            PopulateDbFeatureClassList(listItems, inWSPath, showDataSetFCToo, geometryType);
+            PopulateDbFeatureClassList(listItems, GetWorkSpace(WSPath), showDataSetFCToo, geometryType);
         }
 
         public static void PopulateDbFeatureClassList(object listItems, IWorkspace dbWorkspace, Boolean showDataSetFCToo)
@@ -1282,8 +1279,7 @@ namespace MakeSFRPackageClasses
 
         public static void PopulateDbTablesList(object listItems, string WSPath)
         {
-            IWorkspace inWSPath = GetWorkSpace(WSPath);
-            PopulateDbTablesList(listItems, inWSPath);
+            PopulateDbTablesList(listItems, GetWorkSpace(WSPath));
         }
 
         public static void PopulateDbFeatureDatasetList(object listItems, IWorkspace dbWorkspace)
@@ -1312,8 +1308,7 @@ namespace MakeSFRPackageClasses
 
         public static void PopulateDbFeatureDatasetList(object listItems, string WSPath)
         {
-            IWorkspace inWSPath = GetWorkSpace(WSPath);
-            PopulateDbFeatureDatasetList(listItems, inWSPath);
+            PopulateDbFeatureDatasetList(listItems, GetWorkSpace(WSPath));
         }
 
         public static void PopulateFieldsList(object listItems, string WSPath, string InName, params esriFieldType[] fieldType)
@@ -1423,14 +1418,12 @@ namespace MakeSFRPackageClasses
         /// </summary>
         public static void PopulateFieldsList(object listItems, Boolean ClearItems, IFeatureLayer InFeatueLayer)
         {
-            IFeatureClass inFC = InFeatueLayer.FeatureClass;
-            PopulateFieldsList(listItems, ClearItems, inFC);
+            PopulateFieldsList(listItems, ClearItems, InFeatueLayer.FeatureClass);
         }
 
         public static void PopulateFieldsList(object listItems, Boolean ClearItems, IFeatureLayer2 InFeatueLayer)
         {
-            IFeatureClass inFC = InFeatueLayer.FeatureClass;
-            PopulateFieldsList(listItems, ClearItems, inFC);
+            PopulateFieldsList(listItems, ClearItems, InFeatueLayer.FeatureClass);
         }
 
         public static void PopulateFieldsList(object listItems, IFeatureLayer InFeatueLayer, Boolean intNumber)
@@ -1440,8 +1433,7 @@ namespace MakeSFRPackageClasses
 
         public static void PopulateFieldsList(object listItems, Boolean ClearItems, IFeatureLayer InFeatueLayer, Boolean intNumber)
         {
-            IFeatureClass inFC = InFeatueLayer.FeatureClass;
-            PopulateFieldsList(listItems, ClearItems, inFC, intNumber);
+            PopulateFieldsList(listItems, ClearItems, InFeatueLayer.FeatureClass, intNumber);
         }
 
         public static void PopulateFieldsList(object listItems, IFeatureLayer InFeatueLayer, params esriFieldType[] fieldType)
@@ -1451,8 +1443,7 @@ namespace MakeSFRPackageClasses
 
         public static void PopulateFieldsList(object listItems, Boolean ClearItems, IFeatureLayer InFeatueLayer, params esriFieldType[] fieldType)
         {
-            IFeatureClass inFC = InFeatueLayer.FeatureClass;
-            PopulateFieldsList(listItems, ClearItems, inFC, fieldType);
+            PopulateFieldsList(listItems, ClearItems, InFeatueLayer.FeatureClass, fieldType);
         }    
  
         public static void PopulateFieldsList(object listItems, IFeatureClass InFeatueClass)

@@ -437,22 +437,22 @@ namespace MakeSFRPackageClasses
                         {
                             if (ds is IGeoDatasetSchemaEdit2)
                             {
-                                double u1, u2, w1, w2, s1, s2;
+                                double xMin, xMax, yMin, yMax, zMin, zMax;
                                 // Raster catalogs are handled like the feature datasets above:
                                 // domains read from newSpRef, the reference altered when allowed,
                                 // then the domains set on the catalog's reference. Unlike that
                                 // loop, nothing at all is set when the catalog lacks
                                 // IGeoDatasetSchemaEdit2.
-                                newSpRef.GetDomain(out u1, out u2, out w1, out w2);
-                                newSpRef.GetZDomain(out s1, out s2);
+                                newSpRef.GetDomain(out xMin, out xMax, out yMin, out yMax);
+                                newSpRef.GetZDomain(out zMin, out zMax);
                                 IGeoDatasetSchemaEdit2 gdse = ds as IGeoDatasetSchemaEdit2;
                                 if (gdse.CanAlterSpatialReference) gdse.AlterSpatialReference(newSpRef);
 
                                 IGeoDataset igdr = ds as IGeoDataset;
                                 ISpatialReference sp = igdr.SpatialReference;
-                                sp.SetDomain(u1, u2, w1, w2);
-                                sp.SetZDomain(s1, s2);
-                                sp.GetDomain(out u1, out u2, out w1, out w2);
+                                sp.SetDomain(xMin, xMax, yMin, yMax);
+                                sp.SetZDomain(zMin, zMax);
+                                sp.GetDomain(out xMin, out xMax, out yMin, out yMax);
                             }
 
                             ds = fcEnum.Next();
