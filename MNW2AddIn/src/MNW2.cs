@@ -76,8 +76,8 @@ namespace MNW2AddIn
                 // The order is part 1, then part 2 for all sites, then one pumpage block per
                 // stress period.
                 StreamWriter sw = new StreamWriter(outFileName);
-                sw.Write(get1(addDocumentation));
-                _well.get2(addDocumentation, ref sw);
+                sw.Write(GetPart1(addDocumentation));
+                _well.WritePart2(addDocumentation, ref sw);
 
                 for (int i = startSP; i <= endSP; i++)
                 {
@@ -86,15 +86,15 @@ namespace MNW2AddIn
 
                 sw.Close();
 
-                noErrors = _well._errorStringings == null && string.IsNullOrEmpty(_pumpage.errorString);
+                noErrors = _well.errorStrings == null && string.IsNullOrEmpty(_pumpage.errorString);
                 if (!noErrors)
                 {
                     // For out\run.mnw2 the report is out\run_ERRORS.txt.
                     string errOutFile = Path.Combine(Path.GetDirectoryName(outFileName), Path.GetFileNameWithoutExtension(outFileName) + "_ERRORS.txt");
                     sw = new StreamWriter(errOutFile);
-                    if (_well._errorStringings != null)
+                    if (_well.errorStrings != null)
                     {
-                        foreach (string badSiteMsg in _well._errorStringings)
+                        foreach (string badSiteMsg in _well.errorStrings)
                         {
                             sw.WriteLine(badSiteMsg);
                         }
@@ -109,7 +109,7 @@ namespace MNW2AddIn
             return noErrors;
         }
 
-        private string get1(bool addDocumentation)
+        private string GetPart1(bool addDocumentation)
         {
             // MNWMAX, IWL2CB and MNWPRNT: the site count, 0 and 1.
             string txt = string.Format("{0} {1} {2}", _well.GetNumberOfSites(), 0, 1);

@@ -25,12 +25,12 @@ namespace MNW2AddIn
     class MNW2ConstructionInfo
     {
         private List<ConstructionValue> _constValues;
-        private string __errorStringing;
+        private string _errorString;
 
         public MNW2ConstructionInfo()
         {
             _constValues = new List<ConstructionValue>();
-            __errorStringing = null;
+            _errorString = null;
         }
 
         /// <summary>
@@ -39,7 +39,7 @@ namespace MNW2AddIn
         /// </summary>
         public MNW2ConstructionInfo(ITable ConstTableVal, string WellidFieldValue, string TopOfPerfFieldValue, string BotOfPerfFieldValue, string WellRadiusFieldValue, string SkinRadiusFieldValue, string SkinKFieldValue)
         {
-            __errorStringing = null;
+            _errorString = null;
             int Wellid_i = ConstTableVal.FindField(WellidFieldValue);
             int TopOfPerf_i = ConstTableVal.FindField(TopOfPerfFieldValue);
             int BotOfPerf_i = ConstTableVal.FindField(BotOfPerfFieldValue);
@@ -101,16 +101,16 @@ namespace MNW2AddIn
                 }
             }
             if (theWellPerfs == null)
-                __errorStringing = wellID + " has bad or no construction information.";
+                _errorString = wellID + " has bad or no construction information.";
 
             return theWellPerfs;
         }
 
-        public string _errorStringing
+        public string errorString
         {
             get
             {
-                return __errorStringing;
+                return _errorString;
             }
         }
     }

@@ -144,7 +144,7 @@ namespace MNW2AddIn
                     if (_badSites == null)
                         _badSites = new List<string>();
                     if (theWellPerfs == null)
-                        _badSites.Add(constInfo._errorStringing);
+                        _badSites.Add(constInfo.errorString);
                 }
             }
             if (Marshal.IsComObject(cur))
@@ -155,7 +155,7 @@ namespace MNW2AddIn
         /// Writes every site's part 2 records in the order the joined features were read, ignoring
         /// each site's stress-period range.
         /// </summary>
-        public void get2(bool addDocumentation, ref StreamWriter sw)
+        public void WritePart2(bool addDocumentation, ref StreamWriter sw)
         {
             if (_sites == null)
                 return;
@@ -226,7 +226,7 @@ namespace MNW2AddIn
             }
         }
 
-        public List<string> _errorStringings
+        public List<string> errorStrings
         {
             get
             {
