@@ -302,8 +302,7 @@ namespace MNW2AddIn
         {
             System.Collections.ArrayList sPath = new System.Collections.ArrayList();
 
-            string sTempString = pathName;
-            int nIndex = sTempString.IndexOfAny(new char[] { '/', '\\' });
+            int nIndex = pathName.IndexOfAny(new char[] { '/', '\\' });
             string s1 = pathName;
             while (nIndex >= 0)
             {
@@ -437,8 +436,7 @@ namespace MNW2AddIn
                         (ds.Category == "Shapefile Feature Class" &&
                         ds.Name + ".shp" == InFeatureClassName))
                     {
-                        IFeatureClass fc = ds as IFeatureClass;
-                        return fc;
+                        return ds as IFeatureClass;
                     }
 
                     ds = enumDs.Next();
@@ -592,8 +590,7 @@ namespace MNW2AddIn
         /// <returns>table (null if no table found)</returns>
         public static ITable GetTable(IWorkspace inWorkspace, string inTableName)
         {
-            ITable tt = GetTable(inWorkspace.PathName, inTableName);
-            return tt;
+            return GetTable(inWorkspace.PathName, inTableName);
         }
 
         /// <summary>
@@ -673,9 +670,7 @@ namespace MNW2AddIn
             IRasterWorkspace pRWS = (IRasterWorkspace)pWS;
             IRasterDataset pRDS = pRWS.OpenRasterDataset(RasterName);
 
-            IRaster pRaster = pRDS.CreateDefaultRaster();
-
-            return pRaster;
+            return pRDS.CreateDefaultRaster();
         }
 
         #endregion

@@ -55,8 +55,7 @@ namespace MNW2AddIn
                 {
                     curRow.get_Value(TopOfPerf_i);
 
-                    ConstructionValue con = new ConstructionValue(curRow.get_Value(Wellid_i).ToString(), curRow.get_Value(TopOfPerf_i).ToString(), curRow.get_Value(BotOfPerf_i).ToString(), curRow.get_Value(WellRadius_i).ToString(), curRow.get_Value(SkinRadius_i).ToString(), curRow.get_Value(SkinK_i).ToString());
-                    _constValues.Add(con);
+                    _constValues.Add(new ConstructionValue(curRow.get_Value(Wellid_i).ToString(), curRow.get_Value(TopOfPerf_i).ToString(), curRow.get_Value(BotOfPerf_i).ToString(), curRow.get_Value(WellRadius_i).ToString(), curRow.get_Value(SkinRadius_i).ToString(), curRow.get_Value(SkinK_i).ToString()));
                 }
             }
             finally

@@ -198,8 +198,7 @@ namespace MNW2AddIn
                 // Removes the shapefile from an earlier call before a new one is made.
                 if (!string.IsNullOrEmpty(_tmpShp))
                 {
-                    ESRI.ArcGIS.DataManagementTools.Delete delete = new ESRI.ArcGIS.DataManagementTools.Delete(_tmpShp);
-                    _gp.Execute(delete, null);
+                    _gp.Execute(new ESRI.ArcGIS.DataManagementTools.Delete(_tmpShp), null);
                 }
 
                 ESRI.ArcGIS.AnalysisTools.SpatialJoin sejoin = new SpatialJoin();
