@@ -25,12 +25,12 @@ namespace MNW2AddIn
     class MNW2ConstructionInfo
     {
         private List<ConstructionValue> _constValues;
-        private string __errorStringing;
+        private string _errorString;
 
         public MNW2ConstructionInfo()
         {
             _constValues = new List<ConstructionValue>();
-            __errorStringing = null;
+            _errorString = null;
         }
 
         /// <summary>
@@ -39,7 +39,7 @@ namespace MNW2AddIn
         /// </summary>
         public MNW2ConstructionInfo(ITable ConstTableVal, string WellidFieldValue, string TopOfPerfFieldValue, string BotOfPerfFieldValue, string WellRadiusFieldValue, string SkinRadiusFieldValue, string SkinKFieldValue)
         {
-            __errorStringing = null;
+            _errorString = null;
             int Wellid_i = ConstTableVal.FindField(WellidFieldValue);
             int TopOfPerf_i = ConstTableVal.FindField(TopOfPerfFieldValue);
             int BotOfPerf_i = ConstTableVal.FindField(BotOfPerfFieldValue);
@@ -55,8 +55,7 @@ namespace MNW2AddIn
                 {
                     curRow.get_Value(TopOfPerf_i);
 
-                    ConstructionValue con = new ConstructionValue(curRow.get_Value(Wellid_i).ToString(), curRow.get_Value(TopOfPerf_i).ToString(), curRow.get_Value(BotOfPerf_i).ToString(), curRow.get_Value(WellRadius_i).ToString(), curRow.get_Value(SkinRadius_i).ToString(), curRow.get_Value(SkinK_i).ToString());
-                    _constValues.Add(con);
+                    _constValues.Add(new ConstructionValue(curRow.get_Value(Wellid_i).ToString(), curRow.get_Value(TopOfPerf_i).ToString(), curRow.get_Value(BotOfPerf_i).ToString(), curRow.get_Value(WellRadius_i).ToString(), curRow.get_Value(SkinRadius_i).ToString(), curRow.get_Value(SkinK_i).ToString()));
                 }
             }
             finally
@@ -101,16 +100,16 @@ namespace MNW2AddIn
                 }
             }
             if (theWellPerfs == null)
-                __errorStringing = wellID + " has bad or no construction information.";
+                _errorString = wellID + " has bad or no construction information.";
 
             return theWellPerfs;
         }
 
-        public string _errorStringing
+        public string errorString
         {
             get
             {
-                return __errorStringing;
+                return _errorString;
             }
         }
     }

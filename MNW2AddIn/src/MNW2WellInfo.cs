@@ -144,7 +144,7 @@ namespace MNW2AddIn
                     if (_badSites == null)
                         _badSites = new List<string>();
                     if (theWellPerfs == null)
-                        _badSites.Add(constInfo._errorStringing);
+                        _badSites.Add(constInfo.errorString);
                 }
             }
             if (Marshal.IsComObject(cur))
@@ -155,7 +155,7 @@ namespace MNW2AddIn
         /// Writes every site's part 2 records in the order the joined features were read, ignoring
         /// each site's stress-period range.
         /// </summary>
-        public void get2(bool addDocumentation, ref StreamWriter sw)
+        public void WritePart2(bool addDocumentation, ref StreamWriter sw)
         {
             if (_sites == null)
                 return;
@@ -198,8 +198,7 @@ namespace MNW2AddIn
                 // Removes the shapefile from an earlier call before a new one is made.
                 if (!string.IsNullOrEmpty(_tmpShp))
                 {
-                    ESRI.ArcGIS.DataManagementTools.Delete delete = new ESRI.ArcGIS.DataManagementTools.Delete(_tmpShp);
-                    _gp.Execute(delete, null);
+                    _gp.Execute(new ESRI.ArcGIS.DataManagementTools.Delete(_tmpShp), null);
                 }
 
                 ESRI.ArcGIS.AnalysisTools.SpatialJoin sejoin = new SpatialJoin();
@@ -226,7 +225,7 @@ namespace MNW2AddIn
             }
         }
 
-        public List<string> _errorStringings
+        public List<string> errorStrings
         {
             get
             {
