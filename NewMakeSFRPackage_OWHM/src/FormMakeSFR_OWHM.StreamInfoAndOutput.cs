@@ -40,214 +40,188 @@ namespace NewMakeSFRPackage_OWHM
                     // Each property can come either from a constant typed in a text box or from an
                     // attribute field picked in a combo box. The FieldValuePair keeps only the
                     // source that was edited last and leaves the other one empty.
-                    FieldValuePair f1 = new FieldValuePair()
+                    _streamInfo.Roughness = new FieldValuePair()
                     {
                         FieldName = "",
                         ConstantValue = this.textBoxRoughnessField.Text
                     };
-                    _streamInfo.Roughness = f1;
                     break;
                 case "comboBoxRoughnessField":
                     // Choosing a field replaces any constant entered earlier, because
                     // ConstantValue is reset to an empty string.
-                    FieldValuePair f2 = new FieldValuePair()
+                    _streamInfo.Roughness = new FieldValuePair()
                     {
                         FieldName = this.comboBoxRoughnessField.Text,
                         ConstantValue = ""
                     };
-                    _streamInfo.Roughness = f2;
                     break;
                 case "textBoxBankRoughnessField":
-                    FieldValuePair f3 = new FieldValuePair()
+                    _streamInfo.BankRoughness = new FieldValuePair()
                     {
                         FieldName = "",
                         ConstantValue = this.textBoxBankRoughnessField.Text
                     };
-                    _streamInfo.BankRoughness = f3;
                     break;
                 case "comboBoxBankRoughnessField":
-                    FieldValuePair f4 = new FieldValuePair()
+                    _streamInfo.BankRoughness = new FieldValuePair()
                     {
                         FieldName = this.comboBoxBankRoughnessField.Text,
                         ConstantValue = ""
                     };
-                    _streamInfo.BankRoughness = f4;
                     break;
                 case "textBoxPrecipitationField":
-                    FieldValuePair f5 = new FieldValuePair()
+                    _streamInfo.Precipitation = new FieldValuePair()
                     {
                         FieldName = "",
                         ConstantValue = this.textBoxPrecipitationField.Text
                     };
-                    _streamInfo.Precipitation = f5;
                     break;
                 case "comboBoxPrecipitationField":
-                    FieldValuePair f6 = new FieldValuePair()
+                    _streamInfo.Precipitation = new FieldValuePair()
                     {
                         FieldName = this.comboBoxPrecipitationField.Text,
                         ConstantValue = ""
                     };
-                    _streamInfo.Precipitation = f6;
                     break;
                 case "textBoxETField":
-                    FieldValuePair f7 = new FieldValuePair()
+                    _streamInfo.ET = new FieldValuePair()
                     {
                         FieldName = "",
                         ConstantValue = this.textBoxETField.Text
                     };
-                    _streamInfo.ET = f7;
                     break;
                 case "comboBoxETField":
-                    FieldValuePair f8 = new FieldValuePair()
+                    _streamInfo.ET = new FieldValuePair()
                     {
                         FieldName = this.comboBoxETField.Text,
                         ConstantValue = ""
                     };
-                    _streamInfo.ET = f8;
                     break;
                 case "textBoxRunnoffField":
-                    FieldValuePair f9 = new FieldValuePair()
+                    _streamInfo.Runnoff = new FieldValuePair()
                     {
                         FieldName = "",
                         ConstantValue = this.textBoxRunnoffField.Text
                     };
-                    _streamInfo.Runnoff = f9;
                     break;
                 case "comboBoxRunnoffField":
-                    FieldValuePair f10 = new FieldValuePair()
+                    _streamInfo.Runnoff = new FieldValuePair()
                     {
                         FieldName = this.comboBoxRunnoffField.Text,
                         ConstantValue = ""
                     };
-                    _streamInfo.Runnoff = f10;
                     break;
                 case "textBoxDnWidthField":
-                    FieldValuePair f11 = new FieldValuePair()
+                    _streamInfo.DownstreamWidth = new FieldValuePair()
                     {
                         FieldName = "",
                         ConstantValue = this.textBoxDnWidthField.Text
                     };
-                    _streamInfo.DownstreamWidth = f11;
                     break;
                 case "comboBoxDnWidthField":
-                    FieldValuePair f12 = new FieldValuePair()
+                    _streamInfo.DownstreamWidth = new FieldValuePair()
                     {
                         FieldName = this.comboBoxDnWidthField.Text,
                         ConstantValue = ""
                     };
-                    _streamInfo.DownstreamWidth = f12;
                     break;
                 case "textBoxDnThicknessField":
-                    FieldValuePair f13 = new FieldValuePair()
+                    _streamInfo.DownstreamThickness = new FieldValuePair()
                     {
                         FieldName = "",
                         ConstantValue = this.textBoxDnThicknessField.Text
                     };
-                    _streamInfo.DownstreamThickness = f13;
                     break;
                 case "comboBoxDnThicknessField":
-                    FieldValuePair f14 = new FieldValuePair()
+                    _streamInfo.DownstreamThickness = new FieldValuePair()
                     {
                         FieldName = this.comboBoxDnThicknessField.Text,
                         ConstantValue = ""
                     };
-                    _streamInfo.DownstreamThickness = f14;
                     break;
                 case "textBoxDnConductivityField":
-                    FieldValuePair f15 = new FieldValuePair()
+                    _streamInfo.DownstreamConductivity = new FieldValuePair()
                     {
                         FieldName = "",
                         ConstantValue = this.textBoxDnConductivityField.Text
                     };
-                    _streamInfo.DownstreamConductivity = f15;
                     break;
                 case "comboBoxDnConductivityField":
-                    FieldValuePair f16 = new FieldValuePair()
+                    _streamInfo.DownstreamConductivity = new FieldValuePair()
                     {
                         FieldName = this.comboBoxDnConductivityField.Text,
                         ConstantValue = ""
                     };
-                    _streamInfo.DownstreamConductivity = f16;
                     break;
                 case "textBoxUpWidthField":
-                    FieldValuePair f17 = new FieldValuePair()
+                    _streamInfo.UpstreamWidth = new FieldValuePair()
                     {
                         FieldName = "",
                         ConstantValue = this.textBoxUpWidthField.Text
                     };
-                    _streamInfo.UpstreamWidth = f17;
                     break;
                 case "comboBoxUpWidthField":
-                    FieldValuePair f18 = new FieldValuePair()
+                    _streamInfo.UpstreamWidth = new FieldValuePair()
                     {
                         FieldName = this.comboBoxUpWidthField.Text,
                         ConstantValue = ""
                     };
-                    _streamInfo.UpstreamWidth = f18;
                     break;
                 case "textBoxUpThicknessField":
-                    FieldValuePair f19 = new FieldValuePair()
+                    _streamInfo.UpstreamThickness = new FieldValuePair()
                     {
                         FieldName = "",
                         ConstantValue = this.textBoxUpThicknessField.Text
                     };
-                    _streamInfo.UpstreamThickness = f19;
                     break;
                 case "comboBoxUpThicknessField":
-                    FieldValuePair f20 = new FieldValuePair()
+                    _streamInfo.UpstreamThickness = new FieldValuePair()
                     {
                         FieldName = this.comboBoxUpThicknessField.Text,
                         ConstantValue = ""
                     };
-                    _streamInfo.UpstreamThickness = f20;
                     break;
                 case "textBoxUpConductivityField":
-                    FieldValuePair f21 = new FieldValuePair()
+                    _streamInfo.UpstreamConductivity = new FieldValuePair()
                     {
                         FieldName = "",
                         ConstantValue = this.textBoxUpConductivityField.Text
                     };
-                    _streamInfo.UpstreamConductivity = f21;
                     break;
                 case "comboBoxUpConductivityField":
-                    FieldValuePair f22 = new FieldValuePair()
+                    _streamInfo.UpstreamConductivity = new FieldValuePair()
                     {
                         FieldName = this.comboBoxUpConductivityField.Text,
                         ConstantValue = ""
                     };
-                    _streamInfo.UpstreamConductivity = f22;
                     break;
                 case "textBoxConductivityField":
-                    FieldValuePair f23 = new FieldValuePair()
+                    _streamInfo.Conductivity = new FieldValuePair()
                     {
                         FieldName = "",
                         ConstantValue = this.textBoxConductivityField.Text
                     };
-                    _streamInfo.Conductivity = f23;
                     break;
                 case "comboBoxConductivityField":
-                    FieldValuePair f24 = new FieldValuePair()
+                    _streamInfo.Conductivity = new FieldValuePair()
                     {
                         FieldName = this.comboBoxConductivityField.Text,
                         ConstantValue = ""
                     };
-                    _streamInfo.Conductivity = f24;
                     break;
                 case "textBoxThicknessField":
-                    FieldValuePair f25 = new FieldValuePair()
+                    _streamInfo.Thickness = new FieldValuePair()
                     {
                         FieldName = "",
                         ConstantValue = this.textBoxThicknessField.Text
                     };
-                    _streamInfo.Thickness = f25;
                     break;
                 case "comboBoxThicknessField":
-                    FieldValuePair f26 = new FieldValuePair()
+                    _streamInfo.Thickness = new FieldValuePair()
                     {
                         FieldName = this.comboBoxThicknessField.Text,
                         ConstantValue = ""
                     };
-                    _streamInfo.Thickness = f26;
                     break;
                 case "checkBoxDoCellByCell":
                     _streamInfo.DoCellByCell = this.checkBoxDoCellByCell.Checked;
@@ -266,178 +240,158 @@ namespace NewMakeSFRPackage_OWHM
                     _streamInfo.DoUZ = this.checkBoxUseUZ.Checked;
                     break;
                 case "comboBoxUZ_EPS":
-                    FieldValuePair f27 = new FieldValuePair()
+                    _streamInfo.EPS = new FieldValuePair()
                     {
                         FieldName = this.comboBoxUZ_EPS.Text,
                         ConstantValue = ""
                     };
-                    _streamInfo.EPS = f27;
                     break;
                 case "comboBoxUZ_STRHC1":
-                    FieldValuePair f28 = new FieldValuePair()
+                    // The unsaturated-zone hydraulic conductivity is stored in the same
+                    // Conductivity property as comboBoxConductivityField, so whichever of the two
+                    // controls was edited last decides the value written out.
+                    _streamInfo.Conductivity = new FieldValuePair()
                     {
                         FieldName = this.comboBoxUZ_STRHC1.Text,
                         ConstantValue = ""
                     };
-                    // The unsaturated-zone hydraulic conductivity is stored in the same
-                    // Conductivity property as comboBoxConductivityField, so whichever of the two
-                    // controls was edited last decides the value written out.
-                    _streamInfo.Conductivity = f28;
                     break;
                 case "comboBoxUZ_STRTHICK":
-                    FieldValuePair f29 = new FieldValuePair()
+                    // The unsaturated-zone thickness shares the Thickness property with
+                    // comboBoxThicknessField; an edit here replaces any thickness chosen on the
+                    // main page.
+                    _streamInfo.Thickness = new FieldValuePair()
                     {
                         FieldName = this.comboBoxUZ_STRTHICK.Text,
                         ConstantValue = ""
                     };
-                    // The unsaturated-zone thickness shares the Thickness property with
-                    // comboBoxThicknessField; an edit here replaces any thickness chosen on the
-                    // main page.
-                    _streamInfo.Thickness = f29;
                     break;
                 case "comboBoxUZ_THTI":
-                    FieldValuePair f30 = new FieldValuePair()
+                    _streamInfo.THTI = new FieldValuePair()
                     {
                         FieldName = this.comboBoxUZ_THTI.Text,
                         ConstantValue = ""
                     };
-                    _streamInfo.THTI = f30;
                     break;
                 case "comboBoxUZ_THTS":
-                    FieldValuePair f31 = new FieldValuePair()
+                    _streamInfo.THTS = new FieldValuePair()
                     {
                         FieldName = this.comboBoxUZ_THTS.Text,
                         ConstantValue = ""
                     };
-                    _streamInfo.THTS = f31;
                     break;
                 case "comboBoxUZ_UHC":
-                    FieldValuePair f32 = new FieldValuePair()
+                    _streamInfo.UHC = new FieldValuePair()
                     {
                         FieldName = this.comboBoxUZ_UHC.Text,
                         ConstantValue = ""
                     };
-                    _streamInfo.UHC = f32;
                     break;
                 case "textBoxUZ_EPS":
-                    FieldValuePair f33 = new FieldValuePair()
+                    _streamInfo.EPS = new FieldValuePair()
                     {
                         FieldName = "",
                         ConstantValue = this.textBoxUZ_EPS.Text
                     };
-                    _streamInfo.EPS = f33;
                     break;
                 case "textBoxUZ_STRHC1":
-                    FieldValuePair f34 = new FieldValuePair()
+                    // The constant entered here goes into Conductivity too, replacing a field or
+                    // constant set from either conductivity control.
+                    _streamInfo.Conductivity = new FieldValuePair()
                     {
                         FieldName = "",
                         ConstantValue = this.textBoxUZ_STRHC1.Text
                     };
-                    // The constant entered here goes into Conductivity too, replacing a field or
-                    // constant set from either conductivity control.
-                    _streamInfo.Conductivity = f34;
                     break;
                 case "textBoxUZ_STRTHICK":
-                    FieldValuePair f35 = new FieldValuePair()
+                    // This also replaces the shared Thickness value, whether it was set as a field
+                    // name or as a constant.
+                    _streamInfo.Thickness = new FieldValuePair()
                     {
                         FieldName = "",
                         ConstantValue = this.textBoxUZ_STRTHICK.Text
                     };
-                    // This also replaces the shared Thickness value, whether it was set as a field
-                    // name or as a constant.
-                    _streamInfo.Thickness = f35;
                     break;
                 case "textBoxUZ_THTI":
-                    FieldValuePair f36 = new FieldValuePair()
+                    _streamInfo.THTI = new FieldValuePair()
                     {
                         FieldName = "",
                         ConstantValue = this.textBoxUZ_THTI.Text
                     };
-                    _streamInfo.THTI = f36;
                     break;
                 case "textBoxUZ_THTS":
-                    FieldValuePair f37 = new FieldValuePair()
+                    _streamInfo.THTS = new FieldValuePair()
                     {
                         FieldName = "",
                         ConstantValue = this.textBoxUZ_THTS.Text
                     };
-                    _streamInfo.THTS = f37;
                     break;
                 case "textBoxUZ_UHC":
-                    FieldValuePair f38 = new FieldValuePair()
+                    _streamInfo.UHC = new FieldValuePair()
                     {
                         FieldName = "",
                         ConstantValue = this.textBoxUZ_UHC.Text
                     };
-                    _streamInfo.UHC = f38;
                     break;
                 case "textBoxDnWidth2":
-                    FieldValuePair f39 = new FieldValuePair()
+                    // DownstreamWidth is shared with textBoxDnWidthField and comboBoxDnWidthField;
+                    // the last edit in any of the four controls wins.
+                    _streamInfo.DownstreamWidth = new FieldValuePair()
                     {
                         FieldName = "",
                         ConstantValue = this.textBoxDnWidth2.Text
                     };
-                    // DownstreamWidth is shared with textBoxDnWidthField and comboBoxDnWidthField;
-                    // the last edit in any of the four controls wins.
-                    _streamInfo.DownstreamWidth = f39;
                     break;
                 case "comboBoxDnWidth2":
-                    FieldValuePair f40 = new FieldValuePair()
+                    _streamInfo.DownstreamWidth = new FieldValuePair()
                     {
                         FieldName = this.comboBoxDnWidth2.Text,
                         ConstantValue = ""
                     };
-                    _streamInfo.DownstreamWidth = f40;
                     break;
                 case "textBoxDnDepth2":
-                    FieldValuePair f41 = new FieldValuePair()
+                    _streamInfo.DownstreamDepth = new FieldValuePair()
                     {
                         FieldName = "",
                         ConstantValue = this.textBoxDnDepth2.Text
                     };
-                    _streamInfo.DownstreamDepth = f41;
                     break;
                 case "comboBoxDnDepth2":
-                    FieldValuePair f42 = new FieldValuePair()
+                    _streamInfo.DownstreamDepth = new FieldValuePair()
                     {
                         FieldName = this.comboBoxDnDepth2.Text,
                         ConstantValue = ""
                     };
-                    _streamInfo.DownstreamDepth = f42;
                     break;
                 case "textBoxUpWidth2":
-                    FieldValuePair f43 = new FieldValuePair()
+                    // UpstreamWidth is shared with the textBoxUpWidthField and
+                    // comboBoxUpWidthField pair in the same way.
+                    _streamInfo.UpstreamWidth = new FieldValuePair()
                     {
                         FieldName = "",
                         ConstantValue = this.textBoxUpWidth2.Text
                     };
-                    // UpstreamWidth is shared with the textBoxUpWidthField and
-                    // comboBoxUpWidthField pair in the same way.
-                    _streamInfo.UpstreamWidth = f43;
                     break;
                 case "comboBoxUpWidth2":
-                    FieldValuePair f44 = new FieldValuePair()
+                    _streamInfo.UpstreamWidth = new FieldValuePair()
                     {
                         FieldName = this.comboBoxUpWidth2.Text,
                         ConstantValue = ""
                     };
-                    _streamInfo.UpstreamWidth = f44;
                     break;
                 case "textBoxUpDepth2":
-                    FieldValuePair f45 = new FieldValuePair()
+                    _streamInfo.UpstreamDepth = new FieldValuePair()
                     {
                         FieldName = "",
                         ConstantValue = this.textBoxUpDepth2.Text
                     };
-                    _streamInfo.UpstreamDepth = f45;
                     break;
                 case "comboBoxUpDepth2":
-                    FieldValuePair f46 = new FieldValuePair()
+                    _streamInfo.UpstreamDepth = new FieldValuePair()
                     {
                         FieldName = this.comboBoxUpDepth2.Text,
                         ConstantValue = ""
                     };
-                    _streamInfo.UpstreamDepth = f46;
                     break;
                 case "comboBoxNetStIseg":
                     _streamInfo.Or_Segid = this.comboBoxNetStIseg.Text;
