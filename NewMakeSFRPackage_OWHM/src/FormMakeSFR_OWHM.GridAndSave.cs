@@ -549,12 +549,12 @@ namespace NewMakeSFRPackage_OWHM
         private bool SPRefAreSame()
         {
             IClone srTemp = (_streamInfo.GetSpatialReference() as IClone);
-            IClone inflowTemp = (_model.GetSpatialReference() as IClone);
-            bool results = srTemp.IsEqual(inflowTemp);
+            IClone modelTemp = (_model.GetSpatialReference() as IClone);
+            bool results = srTemp.IsEqual(modelTemp);
             if (_inflow != null)
             {
-                IClone sremp = (_inflow.GetSpatialReference() as IClone);
-                results = results && srTemp.IsEqual(sremp);
+                IClone inflowTemp = (_inflow.GetSpatialReference() as IClone);
+                results = results && srTemp.IsEqual(inflowTemp);
             }
             if (_diversion != null)
             {

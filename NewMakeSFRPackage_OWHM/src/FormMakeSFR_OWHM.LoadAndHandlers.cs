@@ -174,12 +174,12 @@ namespace NewMakeSFRPackage_OWHM
         /// </summary>
         private void loadSavedInfo(string saveFileString)
         {
-            string[] line = saveFileString.Split('\n');
+            string[] lines = saveFileString.Split('\n');
             string[] elements;
 
             if (saveFileString.Contains("###UZ Information"))
             {
-                foreach (string s in line)
+                foreach (string s in lines)
                 {
                     if (s.Contains("="))
                     {
@@ -205,7 +205,7 @@ namespace NewMakeSFRPackage_OWHM
 
             if (saveFileString.Contains("###Gridded Stream Information"))
             {
-                foreach (string s in line)
+                foreach (string s in lines)
                 {
                     if (s.Contains("="))
                     {
@@ -230,7 +230,7 @@ namespace NewMakeSFRPackage_OWHM
             // each.
             if (saveFileString.Contains("###Output SFR-OWHM Information") || saveFileString.Contains("###Output SFR Information"))
             {
-                foreach (string s in line)
+                foreach (string s in lines)
                 {
                     if (s.Contains("="))
                     {
@@ -252,8 +252,7 @@ namespace NewMakeSFRPackage_OWHM
                             case "OPTIONS":
                                 // "OPTIONS=" is 8 characters, so Substring(8) keeps the whole
                                 // value. Each '|' stands for a line break, so "A|B" becomes "A\nB".
-                                string temp = s.Substring(8);
-                                textBoxOptions.Text = temp.Replace("|", "\n");
+                                textBoxOptions.Text = s.Substring(8).Replace("|", "\n");
                                 break;
                             case "Output SFR-OWHM file name":
                             case "Output SFR file name":

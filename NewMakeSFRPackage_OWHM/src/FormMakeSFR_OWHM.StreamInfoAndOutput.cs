@@ -469,7 +469,7 @@ namespace NewMakeSFRPackage_OWHM
 
                 this.checkBoxUseUZ.Checked = _streamInfo.DoUZ;
                 // Thickness and Conductivity are shown a second time in the unsaturated-zone
-                // controls because those controls write to the same properties read at 478-479.
+                // controls because those controls write to the same properties read above.
                 populateFromFieldValuePair(_streamInfo.Thickness, this.comboBoxUZ_STRTHICK, this.textBoxUZ_STRTHICK);
                 populateFromFieldValuePair(_streamInfo.Conductivity, this.comboBoxUZ_STRHC1, this.textBoxUZ_STRHC1);
                 populateFromFieldValuePair(_streamInfo.THTI, this.comboBoxUZ_THTI, this.textBoxUZ_THTI);
@@ -480,7 +480,7 @@ namespace NewMakeSFRPackage_OWHM
 
 
                 // The "2" width controls mirror UpstreamWidth and DownstreamWidth, the same
-                // properties shown at 472 and 476, so both pairs of controls always show one
+                // properties shown above, so both pairs of controls always show one
                 // value.
                 populateFromFieldValuePair(_streamInfo.UpstreamWidth, this.comboBoxUpWidth2, this.textBoxUpWidth2);
                 populateFromFieldValuePair(_streamInfo.DownstreamWidth, this.comboBoxDnWidth2, this.textBoxDnWidth2);
