@@ -38,7 +38,7 @@ namespace MakeSFRPackageClasses
         /// </summary>
         public string MakeGridCopy()
         {
-            Geoprocessor geoprocessor1 = new Geoprocessor();
+            Geoprocessor geoprocessor = new Geoprocessor();
 
             // Copy the Grid Shapefile so we can modify it without modifying the original...
             copyShapefileName = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "Grid.shp");
@@ -54,13 +54,11 @@ namespace MakeSFRPackageClasses
             if (System.IO.File.Exists(copyShapefileName))
             {
                 // Remove an earlier copy first so the Copy tool writes a fresh output.
-                Delete delete1 = new Delete(copyShapefileName);
-                geoprocessor1.Execute(delete1, null);
+                geoprocessor.Execute(new Delete(copyShapefileName), null);
             }
 
             // copy over to the temporary folder...
-            Copy copy1 = new Copy(_GridShapefileName, copyShapefileName);
-            geoprocessor1.Execute(copy1, null);
+            geoprocessor.Execute(new Copy(_GridShapefileName, copyShapefileName), null);
 
             // Get the feature class for the copy and delete all of the fields except those needed...
 
@@ -94,8 +92,7 @@ namespace MakeSFRPackageClasses
             {
                 // Strips the trailing separator: "AREA;ZONE;" becomes "AREA;ZONE".
                 strTDF = strTDF.Trim(';');
-                DeleteField deleteField1 = new DeleteField(copyShapefileName, strTDF);
-                geoprocessor1.Execute(deleteField1, null);
+                geoprocessor.Execute(new DeleteField(copyShapefileName, strTDF), null);
             }
 
             // Get the copy's Feature Class...
