@@ -320,28 +320,26 @@ namespace MakeSFRPackageClasses
             {
                 // Any existing copy is removed first, so the Copy step below does not meet an
                 // existing output of the same name.
-                var Delete = new Delete(copyShapefileName);
-                gp.Execute(Delete, null);
+                gp.Execute(new Delete(copyShapefileName), null);
           }
 
             //copy the input class
-            Copy copyGA = new Copy(_StreamShapefileName, copyShapefileName);
-            gp.Execute(copyGA, null);
+            gp.Execute(new Copy(_StreamShapefileName, copyShapefileName), null);
 
             // delete extra fields
             // first make list of fields 
 
-            var removficlds = makeSaveFieldList();
+            var fieldsToKeep = makeSaveFieldList();
             // Fields are listed from the source layer. This matches the copy because the copy was
             // just made from it. The object ID and shape fields are always kept.
             if (_StreamFC == null) _StreamFC = GISBrowseUtilities.GetFeatureClass(_StreamShapefileName);
-            removficlds.Add(_StreamFC.OIDFieldName);
-            removficlds.Add(_StreamFC.ShapeFieldName);
+            fieldsToKeep.Add(_StreamFC.OIDFieldName);
+            fieldsToKeep.Add(_StreamFC.ShapeFieldName);
            //find fields to remove
             string rmlist = "";
             for (int i = 0; i < _StreamFC.Fields.FieldCount; i++)
             {
-                if (removficlds.Contains(_StreamFC.Fields.get_Field(i).Name) == false)
+                if (fieldsToKeep.Contains(_StreamFC.Fields.get_Field(i).Name) == false)
                 {
                     rmlist += _StreamFC.Fields.get_Field(i).Name + ";";
                 }
@@ -353,8 +351,7 @@ namespace MakeSFRPackageClasses
                 // DeleteField takes a semicolon-separated list, so the trailing separator is
                 // removed first; for example "A;B;" becomes "A;B".
                 rmlist = rmlist.Trim(';');
-                DeleteField rmgp = new DeleteField(copyShapefileName, rmlist);
-                gp.Execute(rmgp, null);
+                gp.Execute(new DeleteField(copyShapefileName, rmlist), null);
             }
 
             // keep the copied feature class for later updates
