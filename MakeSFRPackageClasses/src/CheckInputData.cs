@@ -205,9 +205,9 @@ namespace MakeSFRPackageClasses
                         // The buffer query returns every stream that crosses the area. Only a
                         // stream whose from node is strictly closer than the tolerance counts, so
                         // a reach passing by mid-length is not a match.
-                        IPolyline fromPoint = streamFeature.ShapeCopy as IPolyline;
+                        IPolyline streamLine = streamFeature.ShapeCopy as IPolyline;
                         IPoint frompoint = new PointClass();
-                        fromPoint.QueryFromPoint(frompoint);
+                        streamLine.QueryFromPoint(frompoint);
                         IProximityOperator prox = frompoint as IProximityOperator;
                         if (prox.ReturnDistance(diversionGeom as IGeometry) < _diversionInfo.DiversionTolerance)
                         {
@@ -261,9 +261,9 @@ namespace MakeSFRPackageClasses
                     List<Int32> goodOID = new List<int>();
                     while ((streamFeature = streamCursor.NextFeature()) != null)
                     {
-                        IPolyline fromPoint = streamFeature.ShapeCopy as IPolyline;
+                        IPolyline streamLine = streamFeature.ShapeCopy as IPolyline;
                         IPoint frompoint = new PointClass();
-                        fromPoint.QueryFromPoint(frompoint);
+                        streamLine.QueryFromPoint(frompoint);
                         IProximityOperator prox = frompoint as IProximityOperator;
                         if (prox.ReturnDistance(inflowGeom as IGeometry) < _inflowInfo.InflowTolerance)
                         {
