@@ -123,8 +123,7 @@ namespace MakeSFRPackageClasses
 
         public void AddDiversion(int FarmID, int Seg, int IUpSeg)
         {
-            DivInfo newDiv=  new DivInfo(Seg, IUpSeg);
-            diversions.Add(newDiv);
+            diversions.Add(new DivInfo(Seg, IUpSeg));
             if (!divFarms.Contains(FarmID))
             {
                 divFarms.Add(FarmID);
