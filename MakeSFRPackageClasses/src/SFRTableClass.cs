@@ -102,8 +102,7 @@ namespace MakeSFRPackageClasses
 
        // The column index is the count of headers before the match. With 4 headers and no match it
        // comes out as 4, so the check below fails and "" is returned.
-       var wrkvals = _list[0].TakeWhile(fld => fld.Trim().ToUpper() != chknm);
-       int colindex = wrkvals.Count();
+       int colindex = _list[0].TakeWhile(fld => fld.Trim().ToUpper() != chknm).Count();
 
         if (colindex < _list[0].Count())
         {
@@ -151,8 +150,7 @@ namespace MakeSFRPackageClasses
      {
       for (int i = 0; i < _table.Fields.FieldCount; i++)
       {
-       IField wrkfld = _table.Fields.get_Field(i);
-       itemslist.Add(wrkfld.Name);
+       itemslist.Add(_table.Fields.get_Field(i).Name);
       }
       }
      else
