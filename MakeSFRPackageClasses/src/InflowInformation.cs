@@ -269,13 +269,13 @@ namespace MakeSFRPackageClasses
                                 }
                                 else
                                 {
-                                    double v1, v2;
+                                    double sum, addValue;
                                     if (_InflowTable.GetRowValue(r, item).Trim() != "0" &&
-                                        double.TryParse(_InflowTable.GetRowValue(r, item), out v2))
+                                        double.TryParse(_InflowTable.GetRowValue(r, item), out addValue))
                                     {
-                                        double.TryParse(dict2DFlow[ID][time], out v1);
-                                        v1 += v2;
-                                        dict2DFlow[ID][time] = v1.ToString();
+                                        double.TryParse(dict2DFlow[ID][time], out sum);
+                                        sum += addValue;
+                                        dict2DFlow[ID][time] = sum.ToString();
                                     }
                                 }
                             }
