@@ -320,7 +320,7 @@ namespace MakeSFRPackageClasses
                     IFeature feat;
                     // This read comes after populateLUT, so it includes the collectors added
                     // there.
-                    Dictionary<int, int> divegeStatus = fDivs.GetSegColectors();
+                    Dictionary<int, int> segCollectors = fDivs.GetSegColectors();
                     while ((feat = divCursor.NextFeature()) != null)
                     {
                         IGeometry featGeom = feat.ShapeCopy;
@@ -360,7 +360,7 @@ namespace MakeSFRPackageClasses
                             newGridFeature.Store();
                             // When the diversion's segment is a key in this map, the same cell
                             // gets a second row carrying the mapped segment number.
-                            if (divegeStatus.ContainsKey(seg))
+                            if (segCollectors.ContainsKey(seg))
                             {
                                 gridCell = intersectedCell.ShapeCopy as IPolygon;
 
@@ -375,7 +375,7 @@ namespace MakeSFRPackageClasses
                                 newGridFeature.set_Value(newGridFeature.Fields.FindField("StrLength"), 1);
                                 newGridFeature.set_Value(newGridFeature.Fields.FindField("Slope"), 0.0000001);
                                 newGridFeature.set_Value(newGridFeature.Fields.FindField("Elevation"), intersectedCell.get_Value(intersectedCell.Fields.FindField(_modelInfo.ElevationFieldName)));
-                                newGridFeature.set_Value(newGridFeature.Fields.FindField("Seg"), divegeStatus[seg]);
+                                newGridFeature.set_Value(newGridFeature.Fields.FindField("Seg"), segCollectors[seg]);
                                 newGridFeature.set_Value(newGridFeature.Fields.FindField("Reach"), 1);
                                 newGridFeature.set_Value(newGridFeature.Fields.FindField("STRHC1"), 0.001);
                                 newGridFeature.set_Value(newGridFeature.Fields.FindField("STRTHICK"), 0.1);
@@ -394,7 +394,7 @@ namespace MakeSFRPackageClasses
                 // elevation.
                 if (_psDiversion != null)
                 {
-                    Dictionary<int, int> divegeStatus = fDivs.GetSegColectors();
+                    Dictionary<int, int> segCollectors = fDivs.GetSegColectors();
 
                     IQueryFilter QF = new QueryFilterClass();
                     IFeatureCursor intersectedCells = _modelInfo.GetCopyFeatureClass().Search(QF, false);
@@ -425,7 +425,7 @@ namespace MakeSFRPackageClasses
 
                         // This mirrors the diversion case above: a mapped segment adds a second
                         // placeholder row with the same shape.
-                        if (divegeStatus.ContainsKey(psDivSeg))
+                        if (segCollectors.ContainsKey(psDivSeg))
                         {
                             gridCell = intersectedCell.ShapeCopy as IPolygon;
 
@@ -438,7 +438,7 @@ namespace MakeSFRPackageClasses
                             newGridFeature.set_Value(newGridFeature.Fields.FindField("StrLength"), 1);
                             newGridFeature.set_Value(newGridFeature.Fields.FindField("Slope"), 0.0000001);
                             newGridFeature.set_Value(newGridFeature.Fields.FindField("Elevation"), -1);
-                            newGridFeature.set_Value(newGridFeature.Fields.FindField("Seg"), divegeStatus[psDivSeg]);
+                            newGridFeature.set_Value(newGridFeature.Fields.FindField("Seg"), segCollectors[psDivSeg]);
                             newGridFeature.set_Value(newGridFeature.Fields.FindField("Reach"), 1);
                             newGridFeature.set_Value(newGridFeature.Fields.FindField("STRHC1"), 0.001);
                             newGridFeature.set_Value(newGridFeature.Fields.FindField("STRTHICK"), 0.1);
